@@ -1,0 +1,9 @@
+/// <summary>
+/// When a cached request is dropped. None is never.
+/// </summary>
+internal enum CacheFlushCase
+{
+	None,
+	Menu,
+	Pause
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A crystal pack's kind, kept in the item's parameter.
+/// </summary>
+public enum CrystalType
+{
+	Basic
+}

@@ -1,0 +1,5 @@
+internal interface IMonoPoolObject
+{
+	void VirtualizeObject();
+	void DevirtualizeObject();
+}

@@ -1,0 +1,4 @@
+internal interface IVisibilityTarget
+{
+	void SignalInvisible(VisibilitySignaller source);
+}

@@ -1,0 +1,1 @@
+public delegate void ScoreChangedEventHandler(object sender, System.EventArgs e);

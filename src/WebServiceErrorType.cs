@@ -1,0 +1,6 @@
+internal enum WebServiceErrorType
+{
+	ParseError,
+	JsonError,
+	ResponseCountMismatch
+}

@@ -1,0 +1,10 @@
+internal enum WorkInstructionType
+{
+	Exit,
+	Halt,
+	Work,
+	Fork,
+	Join,
+	Progress,
+	Null
+}

@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine's Vector4 (4D vector maths, NGUI clip ranges).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector4 : IEquatable<Vector4>
+	{
+		public float x, y, z, w;
+
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; w = 0f; }
+		public Vector4(float x, float y) { this.x = x; this.y = y; z = 0f; w = 0f; }
+
+		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
+		public static Vector4 one => new Vector4(1f, 1f, 1f, 1f);
+
+		public float sqrMagnitude => x * x + y * y + z * z + w * w;
+		public float magnitude => MathF.Sqrt(sqrMagnitude);
+
+		public Vector4 normalized
+		{
+			get {
+				float m = magnitude;
+				return m > 1e-5f ? this / m : zero;
+			}
+		}
+
+		public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		public static float Distance(Vector4 a, Vector4 b) => (a - b).magnitude;
+		public static Vector4 Lerp(Vector4 a, Vector4 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+		public static Vector4 LerpUnclamped(Vector4 a, Vector4 b, float t) =>
+			new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+		public static Vector4 Scale(Vector4 a, Vector4 b) => new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
+
+		public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
+		public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
+		public static Vector4 operator -(Vector4 a) => new Vector4(-a.x, -a.y, -a.z, -a.w);
+		public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
+		public static Vector4 operator *(float d, Vector4 a) => a * d;
+		public static Vector4 operator /(Vector4 a, float d) => new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
+		public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 9.99999944e-11f;
+		public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
+		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
+		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
+		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
+		public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
+
+		public bool Equals(Vector4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
+		public override bool Equals(object o) => o is Vector4 v && Equals(v);
+		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
+		public override string ToString()
+		{
+			CultureInfo c = CultureInfo.InvariantCulture;
+			return "(" + x.ToString("F1", c) + ", " + y.ToString("F1", c) + ", " + z.ToString("F1", c) + ", " + w.ToString("F1", c) + ")";
+		}
+	}
+}
