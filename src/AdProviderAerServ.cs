@@ -178,13 +178,13 @@ internal class AdProviderAerServ : AdProvider
                 default:
                     break;
             }
-            Zalvora.Utils.Printf("AerServ : {0} ", eventString);
+            Utils.Printf("AerServ : {0} ", eventString);
         }
         catch (Exception e)
         {
             // Exceptions are logged and never rethrown, so none propagate back into the native
             // caller.
-            Zalvora.Utils.Printf("AerServ EXCEPTION : {0}", e.ToString());
+            Utils.Printf("AerServ EXCEPTION : {0}", e.ToString());
         }
     }
 }

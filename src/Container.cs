@@ -150,7 +150,7 @@ class Container : MonoBehaviour {
         set {
             var notifier = value as INotifyCollectionChanged;
             if (notifier != null) 
-                notifier.OnCollectionChanged += ((sender, e) => { Fill(); });
+                notifier.CollectionChanged += ((sender, e) => { Fill(); });
             _currentList = value;
             Fill();
  

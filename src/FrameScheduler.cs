@@ -39,7 +39,7 @@ class FrameScheduler : MonoBehaviour
     /// FramePartitions: with 4 partitions, slot 1 runs on frames 1, 5 and 9. Otherwise work runs
     /// every frameParam frames, at least every frame.
     /// </summary>
-    public bool ShouldRun(bool partitioned, int frameParam)
+    public bool ShouldRun(bool partitioned = false, int frameParam = 1)
     {
         if (FirstFrame)
         {

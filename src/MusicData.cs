@@ -120,7 +120,7 @@ internal class MusicData
         yield return null;
         decoder = Track.GetDecoder();
         // right at the end, we need this data
-        var trackDataWork = Work.Do(new PCMProcesser(decoder).GetTrackData(), true);
+        var trackDataWork = Work.Do<float[]>(new PCMProcesser(decoder).GetTrackData(), true);
         while (trackDataWork.Progress < 1)
         {
             // Maps analysis progress 0..1 onto 0.01..0.98, for example 0.5 becomes 0.495. The last

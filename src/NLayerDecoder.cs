@@ -15,9 +15,9 @@ class NLayerDecoder : AudioDecoder
         this.ChannelCount = reader.Channels;
         this.SampleRate = reader.SampleRate;
 
-        Utils.Printf(reader.SampleCount);
+        Utils.Printf(reader.Length / (reader.Channels * sizeof(float)));
         // Doubled like the other decoders' SampleCount, counting two interleaved values per frame.
-        SampleCount = (int)reader.SampleCount * 2;
+        SampleCount = (int)(reader.Length / (reader.Channels * sizeof(float))) * 2;
     }
 
     public override void StartDecode(Action<float[]> callback)

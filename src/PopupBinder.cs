@@ -37,7 +37,7 @@ class PopupBinder : MonoBehaviour
         return p;
     }
 
-    public static Popup Create(string Title, string Message, bool autoOpen = true, bool showloading = false, EventHandler<PopupClosedEventArgs>[] closeHandlers = null)
+    public static Popup Create(string Title, string Message, bool autoOpen = true, bool showloading = false, params EventHandler<PopupClosedEventArgs>[] closeHandlers)
     {
         Debug.Log("POPUPBINDERDEBUG: Created popup");
         Popup p;

@@ -5,7 +5,7 @@ using UnityEngine.SocialPlatforms;
 /// </summary>
 class RequestResult
 {
-	public RequestResult(bool success, string error)
+	public RequestResult(bool success, string error = null)
 	{
 		Success = success;
 		Error = error;

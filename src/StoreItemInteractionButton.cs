@@ -81,7 +81,7 @@ class StoreItemInteractionButton : MonoBehaviour {
     /// Makes this instance invisible
     /// </summary>
     /// <param name="callbacks">The callbacks.</param>
-    public void Hide(EventDelegate.Callback[] callbacks)
+    public void Hide(params EventDelegate.Callback[] callbacks)
     {
         // Hide runs in reverse order: the collider is disabled first, so no clicks arrive during
         // the callbacks, and the object is deactivated last.

@@ -43,7 +43,7 @@ class UnlockScreenBinding : MonoBehaviour {
                 for (int i = 1; i < availableitems.Length; i++) {
                     if (availableitems[i].Price > availableitems[idx].Price) idx = i;
                 }
-                UnlockScreen unlockScreen = Utils.InstantiateScript(Prefab, localparent: UIRoot.list[0].transform);
+                UnlockScreen unlockScreen = Utils.InstantiateScript(Prefab, parent: UIRoot.list[0].transform);
                 unlockScreen.Initialize(availableitems[idx]);
             }
         }

@@ -718,7 +718,7 @@ internal static class Utils
 	/// <summary>Wraps an object in a new GameObject container with the given name.
 	///   <para>Returns the transform of the container.</para>
 	/// </summary>
-	public static Transform WrapTransform(Transform child, string name = null)
+	public static Transform WrapTransform(this Transform child, string name = null)
 	{
 		return child.parent = new GameObject(name).transform;
 	}
@@ -1107,7 +1107,7 @@ internal static class Utils
 			array[i] = value;
 	}
 
-	public static bool Approximately(float a, float b)
+	public static bool Approximately(this float a, float b)
 	{
 		return System.Math.Abs(a - b) < (0.0001f);
 	}

@@ -165,7 +165,7 @@ internal static class XCode
 
     public static Work<float[]> GetWaveform(string url) 
     {
-        return Work.Do<float[]>(GetWaveformInner(url), canCancel: true);
+        return Work.Do<float[]>(GetWaveformInner(url));
     }
 
     private static IEnumerator GetWaveformInner(string url) 
@@ -225,7 +225,7 @@ internal static class XCode
     [Obsolete("Unused", true)]
     public static Work<VerificationData> GetVerificationData() 
     {
-        return Work.Do<VerificationData>(GetVerificationDataE(), canCancel: true);
+        return Work.Do<VerificationData>(GetVerificationDataE());
     }
 
     [Obsolete("Unused", true)]
@@ -411,7 +411,7 @@ internal static class XCode
 
     public static Work<Int32> ShowPopup(string title, string message, params string[] buttons) 
     {
-        return Work.Do<Int32>(ShowPopupInner(title, message, buttons), canCancel: true);
+        return Work.Do<Int32>(ShowPopupInner(title, message, buttons));
     }
 
     private static IEnumerator ShowPopupInner(string title, string message, string[] buttons) 

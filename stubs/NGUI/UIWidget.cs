@@ -182,6 +182,7 @@ public class UIAnchor : MonoBehaviour
 
 	public Camera uiCamera;
 	public GameObject container;
+	public UIWidget widgetContainer;
 	public Side side = Side.Center;
 	public Vector2 relativeOffset;
 	public Vector2 pixelOffset;

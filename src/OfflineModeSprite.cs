@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// The offline-mode mark. A tap opens the settings on the offline help, unless a tutorial hint has
+/// turned that off.
+/// </summary>
+class OfflineModeSprite : MonoBehaviour
+{
+	public bool GoToSettings = true;
+
+	void OnClick()
+	{
+		if (!GoToSettings) {
+			return;
+		}
+		SettingsBinding.ShouldGoToOfflineHelp = true;
+		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Settings), true);
+	}
+}
