@@ -74,7 +74,7 @@ public class WorkTests : EngineTest
 	[Fact]
 	public void WaitAllCombinesTheFaultsOfItsWorks()
 	{
-		var all = Work.WaitAll(Work.Do(Failing()), Work.Do(Failing()), Work.Do(CountTo(2)));
+		var all = Work.WaitAll(Work.Do(Failing()), Work.Do(Failing()), Work.Do<int>(CountTo(2)));
 		Frames(6);
 
 		Assert.Equal(WorkStatus.Faulted, all.Status);
