@@ -5,14 +5,75 @@ using UnityEngine;
 using UnityEngine.Hosting;
 using static SceneKit;
 
-public static class Scenes
+// One part of a scene per file: Scenes.<Part>.cs implements the partial methods below that it owns.
+public static partial class Scenes
 {
-	// GAME_SERVER into WebServiceRequest2, then every scene registered. Call once before the first load.
+	// GAME_SERVER into WebServiceRequest2, then every scene and resource registered. Call once before the first load.
 	public static void Setup()
 	{
 		UseServer(Environment.GetEnvironmentVariable("GAME_SERVER"));
 		Engine.RegisterScene(0, "Launcher", Launcher);
+		Engine.RegisterScene((int)Scene.Menu, "Menu", Menu);
+		Engine.RegisterScene((int)Scene.Game, "Game", Game);
+		Engine.RegisterScene((int)Scene.Loading, "Loading", Loading);
+		CoreResources();
+		PickerResources();
+		GameResources();
+		AfterRunResources();
+		StoreResources();
+		TutorialResources();
 	}
+
+	static partial void CoreResources();
+	static partial void PickerResources();
+	static partial void GameResources();
+	static partial void AfterRunResources();
+	static partial void StoreResources();
+	static partial void TutorialResources();
+
+	// Scene 1: the menu. MenuCore makes MenuManager, the main menu, login and settings; MenuLink joins the screens at the end.
+	public static void Menu()
+	{
+		var ui = UI("UI Root");
+		MenuCore(ui);
+		MenuPicker(ui);
+		MenuStore(ui);
+		MenuAfterRun(ui);
+		MenuTutorial(ui);
+		MenuLink(ui);
+	}
+
+	static partial void MenuCore(GameObject ui);
+	static partial void MenuPicker(GameObject ui);
+	static partial void MenuStore(GameObject ui);
+	static partial void MenuAfterRun(GameObject ui);
+	static partial void MenuTutorial(GameObject ui);
+	static partial void MenuLink(GameObject ui);
+
+	// Scene 2: the run. GameWorld makes the track, ship, music and HUD; the others add their screens.
+	public static void Game()
+	{
+		var ui = UI("UI Root");
+		GameWorld(ui);
+		GameAfterRun(ui);
+		GameStore(ui);
+		GameTutorial(ui);
+		GameLink(ui);
+	}
+
+	static partial void GameWorld(GameObject ui);
+	static partial void GameAfterRun(GameObject ui);
+	static partial void GameStore(GameObject ui);
+	static partial void GameTutorial(GameObject ui);
+	static partial void GameLink(GameObject ui);
+
+	// Scene 3: the loading scene that movingscript passes through.
+	public static void Loading()
+	{
+		LoadingScene();
+	}
+
+	static partial void LoadingScene();
 
 	// "http://host:port/path" or "https://...": UseSSL from the scheme, _url the rest.
 	public static void UseServer(string url)
@@ -56,5 +117,20 @@ public static class Scenes
 		var audio = entry.AddComponent<PlayAudio>();
 		audio.SoundEmitter = entry.AddComponent<AudioSource>();
 		Set(audio, "AudioClips", Array.ConvertAll(Enum.GetNames(typeof(Sound)), n => Clip(n)));
+
+		// The managers that menu and game share live under EntryPoint, which outlives scene changes.
+		LauncherCore(entry);
+		LauncherPicker(entry);
+		LauncherGame(entry);
+		LauncherAfterRun(entry);
+		LauncherStore(entry);
+		LauncherTutorial(entry);
 	}
+
+	static partial void LauncherCore(GameObject entry);
+	static partial void LauncherPicker(GameObject entry);
+	static partial void LauncherGame(GameObject entry);
+	static partial void LauncherAfterRun(GameObject entry);
+	static partial void LauncherStore(GameObject entry);
+	static partial void LauncherTutorial(GameObject entry);
 }

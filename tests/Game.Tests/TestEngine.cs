@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Reflection;
 using UnityEngine.Hosting;
 using Xunit;
 
@@ -20,7 +24,46 @@ public abstract class EngineTest : IDisposable
 		Directory.CreateDirectory(DataPath);
 		Engine.DataPath = DataPath;
 		Engine.Reset();
+		ResetGameStatics();
 		Utils.IsMainThread = true;
+	}
+
+	/// <summary>
+	/// The game keeps its state in statics and expects one boot per process, so each test starts
+	/// from the statics' values as they were before any game code ran.
+	/// </summary>
+	static readonly Dictionary<FieldInfo, object> InitialStatics = new Dictionary<FieldInfo, object>();
+
+	static EngineTest()
+	{
+		const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		foreach (var type in typeof(Work).Assembly.GetTypes()) {
+			if (type.ContainsGenericParameters) {
+				continue;
+			}
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (var field in type.GetFields(statics)) {
+				if (!field.IsLiteral && !field.IsInitOnly) {
+					InitialStatics[field] = field.GetValue(null);
+				}
+			}
+		}
+	}
+
+	protected static void ResetGameStatics()
+	{
+		foreach (var pair in InitialStatics) {
+			var value = pair.Value;
+			// Collections and the game's own objects are made anew; other values are shared as they were.
+			if (value is Array) {
+				value = ((Array)value).Clone();
+			} else if (value is ICollection) {
+				value = Activator.CreateInstance(value.GetType(), value);
+			} else if (value != null && !(value is Delegate) && value.GetType().Assembly == typeof(Work).Assembly) {
+				value = Activator.CreateInstance(value.GetType(), true);
+			}
+			pair.Key.SetValue(null, value);
+		}
 	}
 
 	protected static void Frames(int count)
