@@ -31,11 +31,12 @@ public static partial class Scenes
 	static partial void StoreResources();
 	static partial void TutorialResources();
 
-	// Scene 1: the menu. MenuCore makes MenuManager, the main menu, login and settings; MenuLink joins the screens at the end.
+	// Scene 1: the menu. MenuCore makes MenuManager and the main menu, MenuAccount the first start and the settings; MenuLink joins the screens at the end.
 	public static void Menu()
 	{
 		var ui = UI("UI Root");
 		MenuCore(ui);
+		MenuAccount(ui);
 		MenuPicker(ui);
 		MenuStore(ui);
 		MenuAfterRun(ui);
@@ -44,6 +45,7 @@ public static partial class Scenes
 	}
 
 	static partial void MenuCore(GameObject ui);
+	static partial void MenuAccount(GameObject ui);
 	static partial void MenuPicker(GameObject ui);
 	static partial void MenuStore(GameObject ui);
 	static partial void MenuAfterRun(GameObject ui);

@@ -53,17 +53,32 @@ public abstract class EngineTest : IDisposable
 	protected static void ResetGameStatics()
 	{
 		foreach (var pair in InitialStatics) {
-			var value = pair.Value;
-			// Collections and the game's own objects are made anew; other values are shared as they were.
-			if (value is Array) {
-				value = ((Array)value).Clone();
-			} else if (value is ICollection) {
-				value = Activator.CreateInstance(value.GetType(), value);
-			} else if (value != null && !(value is Delegate) && value.GetType().Assembly == typeof(Work).Assembly) {
-				value = Activator.CreateInstance(value.GetType(), true);
-			}
-			pair.Key.SetValue(null, value);
+			pair.Key.SetValue(null, Fresh(pair.Value));
 		}
+	}
+
+	/// <summary>
+	/// Collections and the game's own objects are made anew from their initial contents; other
+	/// values are shared as they were.
+	/// </summary>
+	static object Fresh(object value)
+	{
+		if (value is Array) {
+			return ((Array)value).Clone();
+		}
+		if (value is ICollection) {
+			return Activator.CreateInstance(value.GetType(), value);
+		}
+		if (value == null || value is Delegate || value.GetType().Assembly != typeof(Work).Assembly) {
+			return value;
+		}
+		var copy = RuntimeHelpers.GetUninitializedObject(value.GetType());
+		for (var type = value.GetType(); type != null; type = type.BaseType) {
+			foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				field.SetValue(copy, Fresh(field.GetValue(value)));
+			}
+		}
+		return copy;
 	}
 
 	protected static void Frames(int count)
