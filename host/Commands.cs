@@ -53,6 +53,19 @@ public static class Commands
 			}
 			Engine.SetTilt(new Vector3(x, y, z));
 			return null;
+		case "drag":
+			float x0, y0, dx, dy;
+			if (args.Length != 4 || !Num(args[0], out x0) || !Num(args[1], out y0) || !Num(args[2], out dx) || !Num(args[3], out dy)) {
+				return "usage: drag <x> <y> <dx> <dy>";
+			}
+			// A finger down at (x, y), moved by (dx, dy) in the next frame, lifted in the one after.
+			Engine.SetMouse(new Vector2(x0, y0), true);
+			Program.RunFrames(1);
+			Engine.SetMouse(new Vector2(x0 + dx, y0 + dy), true);
+			Program.RunFrames(1);
+			Engine.SetMouse(new Vector2(x0 + dx, y0 + dy), false);
+			Program.RunFrames(1);
+			return null;
 		case "frames":
 			int n;
 			if (!int.TryParse(arg, NumberStyles.Integer, Inv, out n) || n < 0) {

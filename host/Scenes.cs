@@ -103,19 +103,20 @@ public static partial class Scenes
 		tap.gameObject.SetActive(false);
 		bench.TapToContinueObj = tap.gameObject;
 
-		// Awake order is component order: the factory first, the network and social parts before Settings,
-		// EntryPoint (MusiLocalUser.Initialize) before Settings too.
+		// Awake order is component order: the factory first, NetworkController, SocialConnect and EntryPoint
+		// (MusiLocalUser.Initialize) before Settings; the platforms after it, as ZalvoraPlatf takes its user
+		// (name and stored id) from Settings.
 		var entry = Obj("EntryPoint", null);
 		entry.AddComponent<WorkFactory>();
 		entry.AddComponent<NetworkController>();
 		var social = entry.AddComponent<SocialConnect>();
-		social.Facebook = Set(entry.AddComponent<FacebookPlatf>(), "_name", "Facebook");
-		social.GameCenter = Set(entry.AddComponent<GameCenterPlatf>(), "_name", "GameCenter");
-		social.Zalvora = Set(entry.AddComponent<ZalvoraPlatf>(), "_name", "Zalvora");
 		var ep = entry.AddComponent<EntryPoint>();
 		ep.TargetFramerate = 60;
 		ep.GAPrefab = Prefab(new GameObject("GameAnalytics"));
 		entry.AddComponent<Settings>();
+		social.Facebook = Set(entry.AddComponent<FacebookPlatf>(), "_name", "Facebook");
+		social.GameCenter = Set(entry.AddComponent<GameCenterPlatf>(), "_name", "GameCenter");
+		social.Zalvora = Set(entry.AddComponent<ZalvoraPlatf>(), "_name", "Zalvora");
 		var audio = entry.AddComponent<PlayAudio>();
 		audio.SoundEmitter = entry.AddComponent<AudioSource>();
 		Set(audio, "AudioClips", Array.ConvertAll(Enum.GetNames(typeof(Sound)), n => Clip(n)));

@@ -1387,7 +1387,7 @@ using MeldeNor.Advertisement;
 
         private static Work<T> UpdateSub<T>(Func<Work<T>> factory)
         {
-            return (Work<T>)UpdateSub(() => factory());
+            return (Work<T>)UpdateSub(() => (Work)factory());
         }
 
         /// <summary>
@@ -1461,7 +1461,7 @@ using MeldeNor.Advertisement;
 
         public static Work<T> Update<T>(Func<Work<T>> factory)
         {
-            return (Work<T>)Update(() => factory());
+            return (Work<T>)Update(() => (Work)factory());
         }
 
 		private enum ForceStatus {

@@ -234,6 +234,6 @@ class EndGameLevel : MonoBehaviour {
 
         LevelProgress.value = desiredXpValue;
 
-        EndGameScreenManager.Current.OnFinishedAnimations();
+        Work.Do(EndGameScreenManager.Current.OnFinishedAnimations(), true);
     }
 }

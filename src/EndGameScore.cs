@@ -76,7 +76,7 @@ class EndGameScore : MonoBehaviour {
         // to completion.
         if (EndGameScreenManager.Current.UserResult != null && EndGameScreenManager.Current.UserResult.Status != WorkStatus.RanToCompletion)
         {
-            EndGameScreenManager.Current.OnFinishedAnimations();
+            Work.Do(EndGameScreenManager.Current.OnFinishedAnimations(), true);
         }
     }
 

@@ -168,7 +168,7 @@ public class EndGameScoreManager : MonoBehaviour {
         OfflineScoreAndMaxScore.PlayForward();
 
         // The offline screen has no count-up, so it reports finished immediately.
-        EndGameScreenManager.Current.OnFinishedAnimations();
+        Work.Do(EndGameScreenManager.Current.OnFinishedAnimations(), true);
     }
 
     public void FinishAnimations() {

@@ -35,7 +35,7 @@ class HelpSupportDisplay : MonoBehaviour
             }
             if (url.EndsWith("/zalvora"))
             {
-                url = url.Remove(url.Length - 10, 10);
+                url = url.Remove(url.Length - 8, 8);
             }
 
             this.Label.text = String.Format("{0} {1}\n{2} {3}", Localization.Get(this.VersionLocalizationKey),

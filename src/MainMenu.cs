@@ -42,9 +42,10 @@ class MainMenu : MonoBehaviour
 		}
 	}
 
+	// A Work, not a coroutine: items may load while the main menu screen is closed (inactive).
 	public void AfterItemsLoaded()
 	{
-		StartCoroutine(ShowStoreBadge());
+		Work.Do(ShowStoreBadge());
 	}
 
 	/// <summary>

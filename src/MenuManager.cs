@@ -48,6 +48,8 @@ class MenuManager : MonoBehaviour
 	void Awake()
 	{
 		Current = this;
+		// Entering the menu drops the cached answers kept "until the menu" (toplists, played tracks, friends).
+		Cache3.Flush(CacheFlushCase.Menu);
 	}
 
 	void OnDestroy()

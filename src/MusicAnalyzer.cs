@@ -61,6 +61,8 @@ class MusicAnalyzer
 		SortCubes(cubes, sort, CubeDataManager.Active.MaxConsecutive,
 			new System.Random(unchecked(_seed * 31 + (int)DifficultyLevel.CurrentDifficulty)));
 		GetLevel().Cubes = cubes.ToArray();
+		Debug.Log("MusicAnalyzer: " + DifficultyLevel.CurrentDifficulty + ": " + cubes.Count + " cubes, "
+			+ cubes.FindAll(c => c.Type == KockaType.Jo).Count + " good");
 		yield break;
 	}
 

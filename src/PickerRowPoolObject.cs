@@ -4,4 +4,12 @@
 class PickerRowPoolObject : MonoPoolObject
 {
 	public TrackRowScript RowScript;
+
+	/// <summary>
+	/// Container names the rows in use by their place; a pooled row gives its name up.
+	/// </summary>
+	protected override void OnVirtualized()
+	{
+		name = "Pooled";
+	}
 }

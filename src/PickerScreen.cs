@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -48,6 +49,18 @@ class PickerScreen : MenuScreen
 		MusicData.Set(track);
 		Settings.RecentMusic.AddRecentMusic(track.assetURL);
 		MusicData.Current.ProcessSong();
-		MenuManager.Current.ChangeScreen(MenuManager.Current.GetScreenByName(ProgressScreenName));
+		Work.Do(OpenProgressScreen(), true);
+	}
+
+	/// <summary>
+	/// The progress screen's parts wake as it opens; then its bar follows the analysis and the
+	/// difficulty selector centres on the last difficulty.
+	/// </summary>
+	private IEnumerator OpenProgressScreen()
+	{
+		var screen = MenuManager.Current.GetScreenByName(ProgressScreenName);
+		yield return Work.Do(MenuManager.Current.ChangeScreen(screen), true);
+		screen.GetComponentInChildren<MusicProgress>().OnScreenOpen();
+		DiffSet.Current.Prepare();
 	}
 }

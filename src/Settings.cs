@@ -911,7 +911,7 @@ class Settings : MonoBehaviour
 			string secondKey = UnityEngine.Random.Range (1000, 9999).ToString (); 	
 			string new_key   = string.Empty;
 
-			P31Prefs.setString ("Bin25", Cryptography.EncryptString (secondKey + "<id>" + value + "</id>", "ENCRYPTION_KEY_PLACEHOLDER", out new_key));
+			P31Prefs.setString ("Bin25", Cryptography.EncryptString (secondKey + "<id>" + value + "</id>", "ENCRYPTION_KEY_PLACEHOLDER_AES32", out new_key));
 			// The key produced by EncryptString is kept separately. Awake needs it to decrypt
 			// Bin25.
 			P31Prefs.setString ("Bin87", new_key);
@@ -1013,16 +1013,15 @@ class Settings : MonoBehaviour
 			
 			// Any failure here, including a decrypt error or an out-of-range Substring, falls to
 			// the catch and clears the id.
-			string keyCheck = Cryptography.DecryptString (P31Prefs.getString ("Bin25", string.Empty), "ENCRYPTION_KEY_PLACEHOLDER", secondKey);
+			// The space padding up to a whole AES block is dropped first.
+			string keyCheck = Cryptography.DecryptString (P31Prefs.getString ("Bin25", string.Empty), "ENCRYPTION_KEY_PLACEHOLDER_AES32", secondKey).TrimEnd ();
 			
-			// Expected plaintext is 4 prefix chars, then <id>, the id, </id> and 2 more chars. The
-			// closing tag is checked at Length-7 to match that layout.
-			if (keyCheck.Substring (4, 4).Equals ("<id>") && keyCheck.Substring (keyCheck.Length - 7, 5).Equals ("</id>"))
+			// Expected plaintext is 4 prefix chars, then <id>, the id and </id>.
+			if (keyCheck.Substring (4, 4).Equals ("<id>") && keyCheck.EndsWith ("</id>"))
 			{
-				// Removes the 4-char prefix and <id> (8 chars), then </id>, leaving the id plus
-				// the 2 trailing chars, which Trim strips if they are whitespace.
+				// Removes the 4-char prefix and <id> (8 chars), then </id>, leaving the id.
 				keyCheck = keyCheck.Remove (0, 8);
-				keyCheck = keyCheck.Remove (keyCheck.Length - 7, 5);
+				keyCheck = keyCheck.Remove (keyCheck.Length - 5, 5);
 				keyCheck = keyCheck.Trim ();
 			}
 			else
@@ -1055,8 +1054,9 @@ class Settings : MonoBehaviour
 
 		magneto = 1 == P31Prefs.getInt ("Magneto", 1);
 
-		// Goes through the setter, so a stored id triggers Load here.
-		StoredGameCenterID = P31Prefs.getString ("key1", null);
+		// Goes through the setter, so a stored id triggers Load here. Nothing else stores an id, so the one local player is
+		// the empty id; with null the per-player stats (and the achievement counts) would never be saved.
+		StoredGameCenterID = P31Prefs.getString ("key1", string.Empty);
 		
 		_deviceName = PlayerPrefs.GetString ("deviceName", string.Empty);
 		_cpuScore = PlayerPrefs.GetInt ("cpuScore", 0);

@@ -113,8 +113,9 @@ internal class WorkFactory : MonoBehaviour
 	/// </summary>
 	static bool FilterWorkPredicate(StackFrame frame)
 	{
-		var type = frame.GetMethod().DeclaringType;
-		return type != typeof(Work)
+		// .NET gives frames without a method (null), which are left out.
+		var type = frame.GetMethod() == null ? null : frame.GetMethod().DeclaringType;
+		return type != null && type != typeof(Work)
 			&& type != typeof(WorkInterpreter)
 			&& type.Name != "Work`1"; // hack. (type == typeof(Work<>)) won't compile.
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook Unity SDK (FB, FBResult, delegates): sign-in with the local identity named by GAME_USER, Graph /me answered locally.
+// Stand-in for the Facebook Unity SDK (FB, FBResult, delegates) and its Graph host: sign-in with the local identity named by GAME_USER, Graph answered locally.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ namespace Facebook
 	// Callbacks run at once, inside the call.
 	public static class FB
 	{
-		// Every POST made through API: the query and its form fields.
+		// Every Graph POST (through API or WWW): the query or path and its form fields.
 		public static readonly List<KeyValuePair<string, Dictionary<string, string>>> Posts = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
 		public static bool isInitCalled;
@@ -104,6 +104,32 @@ namespace Facebook
 			} else {
 				Reply(callback, null, "Unsupported Graph request: " + method + " " + query);
 			}
+		}
+
+		// graph.facebook.com over HTTP (the game's own WWW requests): a POST carrying the session's access_token is kept in
+		// Posts like API's and answered with its id; anything else is refused. False for other hosts.
+		public static bool Graph(string url, byte[] postData, out byte[] reply, out string error)
+		{
+			reply = new byte[0];
+			error = null;
+			Uri uri;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.Host != "graph.facebook.com")
+				return false;
+			var form = new Dictionary<string, string>();
+			foreach (string pair in Encoding.UTF8.GetString(postData ?? new byte[0]).Split('&', StringSplitOptions.RemoveEmptyEntries)) {
+				int eq = pair.IndexOf('=');
+				form[System.Net.WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : System.Net.WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
+			string token;
+			if (postData == null || userName == null || !form.TryGetValue("access_token", out token) || token != AccessToken) {
+				error = "400 Bad Request";
+				reply = Encoding.UTF8.GetBytes("{\"error\":{\"message\":\"Invalid OAuth access token.\"}}");
+				return true;
+			}
+			form.Remove("access_token");
+			Posts.Add(new KeyValuePair<string, Dictionary<string, string>>(uri.AbsolutePath, form));
+			reply = Encoding.UTF8.GetBytes("{\"id\":\"" + Posts.Count + "\"}");
+			return true;
 		}
 
 		static void Reply(FacebookDelegate callback, string text, string error)

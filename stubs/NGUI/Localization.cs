@@ -22,6 +22,8 @@ public static class Localization
 	public static Action onLocalize;
 	static Table mDictionary;
 	static string[] mLanguages;
+	// The chosen language is kept in memory, as NGUI does: the game saves its own int under the same prefs key.
+	static string mLanguage;
 
 	public static Table dictionary { get { Load(); return mDictionary; } }
 
@@ -29,7 +31,7 @@ public static class Localization
 
 	public static string language
 	{
-		get { return PlayerPrefs.GetString("Language", knownLanguages[0]); }
+		get { return mLanguage ?? PlayerPrefs.GetString("Language", knownLanguages[0]); }
 		set { SelectLanguage(value); }
 	}
 
@@ -109,6 +111,7 @@ public static class Localization
 			return false;
 		}
 		PlayerPrefs.SetString("Language", lang);
+		mLanguage = lang;
 		if (onLocalize != null) {
 			onLocalize();
 		}

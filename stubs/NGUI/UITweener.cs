@@ -65,8 +65,12 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
+	// As in NGUI, a tween that finishes again inside its own onFinished (e.g. played back at its end) does not re-notify.
 	void Finish()
 	{
+		if (current == this) {
+			return;
+		}
 		UITweener before = current;
 		current = this;
 		try {

@@ -27,7 +27,8 @@ public abstract class HostTest : EngineTest
 	protected void Boot()
 	{
 		Engine.LoadScene(0);
-		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Menu && MenuManager.Current != null), "the menu did not load");
+		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Menu && MenuManager.Current != null
+			&& MenuManager.Current.ActiveScreen != null && !MenuManager.Current.InputIsBlocked), "the menu did not open");
 	}
 
 	/// <summary>
@@ -39,6 +40,7 @@ public abstract class HostTest : EngineTest
 		Engine.Reset();
 		ResetGameStatics();
 		Utils.IsMainThread = true;
+		Scenes.UseServer(Server.BaseUrl);
 		Boot();
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy Animation, AnimationState and WrapMode: play state and clip time only, nothing is animated.
+// Stand-in for the Unity engine's legacy Animation, AnimationState and WrapMode: play state, clip time and the clip events the host adds; nothing is animated.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -18,7 +18,8 @@ namespace UnityEngine
 	{
 		internal Animation Owner;
 		bool _enabled;
-		float _time, _since, _speed = 1;
+		float _time, _since, _speed = 1, _eventFrom;
+		internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 
 		public string name;
 		public float length;
@@ -39,6 +40,9 @@ namespace UnityEngine
 			if (_enabled && (mode == WrapMode.Once || mode == WrapMode.Default)) {
 				float t = time;
 				if (t >= length && _speed > 0 || t < 0 && _speed < 0) {
+					if (_speed > 0) {
+						Fire(length, true);
+					}
 					_enabled = false;
 					_time = 0;
 				}
@@ -54,7 +58,22 @@ namespace UnityEngine
 			set {
 				_time = time;
 				_since = Time.time;
+				if (value && !_enabled) {
+					_eventFrom = _time;
+				}
 				_enabled = value;
+			}
+		}
+
+		// The clip's events from the last one fired up to upTo (with upTo itself at the end) go to the state's object.
+		internal void Fire(float upTo, bool end)
+		{
+			float from = _eventFrom;
+			_eventFrom = upTo;
+			foreach (var e in events.ToArray()) {
+				if (Owner != null && e.Key >= from && (e.Key < upTo || end && e.Key <= upTo)) {
+					Owner.gameObject.SendMessage(e.Value, null, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 
@@ -102,6 +121,19 @@ namespace UnityEngine
 			var s = new AnimationState { name = name, length = length, Owner = this };
 			States.Add(s);
 			return s;
+		}
+
+		// Host hook in place of a clip's events: time seconds into the state, its object is sent the message function.
+		public void AddEvent(string state, float time, string function) { this[state].events.Add(new KeyValuePair<float, string>(time, function)); }
+
+		// The events of the playing states fire as their time passes.
+		void Update()
+		{
+			foreach (var s in States.ToArray()) {
+				if (s.events.Count > 0 && s.enabled && s.speed > 0) {
+					s.Fire(s.time, false);
+				}
+			}
 		}
 
 		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }

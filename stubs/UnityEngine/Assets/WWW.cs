@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient on a background task; file:// and jar: URLs read locally.
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient on a background task; file:// and jar: URLs read locally, graph.facebook.com answered by the Facebook stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +22,15 @@ namespace UnityEngine
 		byte[] _bytes = new byte[0];
 		Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
+		// Hosts beyond this machine are never reached: their requests go to GAME_INTERNET (a URL on this machine), or fail as with no network.
+		public static string Internet = Environment.GetEnvironmentVariable("GAME_INTERNET");
+
+		static bool IsLocal(string url)
+		{
+			Uri uri;
+			return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsLoopback;
+		}
+
 		public string url { get; private set; }
 		public ThreadPriority threadPriority { get; set; }
 
@@ -41,8 +50,13 @@ namespace UnityEngine
 				_done = true;
 			} else if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) {
 				ReadFile(url.Substring(7));
+			} else if (Facebook.FB.Graph(url, postData, out _bytes, out _error)) {
+				_done = true;
+			} else if (!IsLocal(url) && string.IsNullOrEmpty(Internet)) {
+				_error = "Cannot resolve destination host";
+				_done = true;
 			} else {
-				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, IsLocal(url) ? url : Internet);
 				if (postData != null) {
 					request.Content = new ByteArrayContent(postData);
 					request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");

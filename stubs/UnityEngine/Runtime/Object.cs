@@ -17,7 +17,8 @@ namespace UnityEngine
 		string objectName;
 		internal bool destroyed;
 
-		public virtual string name { get { return objectName; } set { objectName = value; } }
+		// Unity keeps a null name as "".
+		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }

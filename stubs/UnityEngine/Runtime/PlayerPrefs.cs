@@ -19,9 +19,11 @@ namespace UnityEngine
 		static Dictionary<string, object> Data {
 			get {
 				if (prefs != null) return prefs;
+				// Read first: the first use of Engine.DataPath sets it, which unloads the prefs.
+				string path = FilePath;
 				prefs = new Dictionary<string, object>();
-				if (File.Exists(FilePath)) {
-					foreach (var line in File.ReadAllLines(FilePath, Encoding.UTF8)) {
+				if (File.Exists(path)) {
+					foreach (var line in File.ReadAllLines(path, Encoding.UTF8)) {
 						var f = line.Split('\t');
 						if (f.Length != 3) continue;
 						string key = Unescape(f[1]), value = Unescape(f[2]);

@@ -1,0 +1,137 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+public class AfterRunTests : HostTest
+{
+	static readonly Color32 OwnRow = new Color32(221, 181, 28, 255);
+
+	// A returning Facebook player (friends come from the platform) with the menu up and logged in.
+	void BootLoggedIn()
+	{
+		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Facebook);
+		P31Prefs.setBool("FirstStartup", false);
+		PlayerPrefs.Save();
+		Boot();
+		Assert.True(RunUntil(() => MusiLocalUser.LocalUser.id != null && MusiLocalUser.LocalUser.UserQuest != null), "no login");
+		MainMenuUp();
+	}
+
+	static void MainMenuUp()
+	{
+		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen == MenuManager.Current.StartScreen && !MenuManager.Current.InputIsBlocked), "no main menu");
+	}
+
+	// A game on the server through its protocol, as another device would upload it: login by tp_id, then 10002.
+	void Upload(string tpId, string name, int score)
+	{
+		string reply = Server.HandleBatch("{\"nonce\":1,\"messages\":[{\"action\":10000,\"ws_version\":2000,\"tp_id\":\"" + tpId + "\",\"name\":\"" + name
+			+ "\"},{\"action\":10002,\"score\":" + score + ",\"difficulty\":1,\"max_score\":2000,\"track_data\":{\"fp_hash\":\"h1\",\"artist\":\"Art\",\"title\":\"Song\",\"duration\":120}}]}");
+		Assert.Contains("game_id", reply);
+	}
+
+	// The ring's toplist button (turned to the front and pressed) lists the played tracks; the first (newest) opens its toplist.
+	ToplistContainer OpenToplist()
+	{
+		MainMenu.Current.rota.PressButton(MainMenuButtonType.Toplist);
+		Assert.True(RunUntil(() => HighscoresScreen.Current.PlayedList.CurrentList != null), "no played tracks");
+		Tap("UI Root/Highscores Screen/Played/View/Grid/0");
+		return Settled();
+	}
+
+	static ToplistContainer Settled()
+	{
+		var top = ToplistContainer.Current;
+		Assert.True(RunUntil(() => top.Rows != null && !top.CollidersLocked), "the toplist did not fill");
+		return top;
+	}
+
+	static string[] Names(ToplistContainer top)
+	{
+		return top.Rows.Select(r => ((HighscoreToplistRowScript)r).label.text).ToArray();
+	}
+
+	// The bundled song picked and started; then the end of the run as DobozManager takes it after the last cube.
+	EndGameScreenManager FinishRun()
+	{
+		MainMenuUp();
+		MainMenu.Current.rota.PressButton(MainMenuButtonType.SelectSong);
+		Assert.True(RunUntil(() => UICamera.CanReceive(Engine.FindByPath("UI Root/Picker Screen/Tabs/Bundled"))), "no picker");
+		Tap("UI Root/Picker Screen/Tabs/Bundled");
+		Assert.True(RunUntil(() => PickerManager.Current.Rows != null && PickerManager.Current.Rows[0].gameObject.activeInHierarchy), "no bundled song");
+		Tap("UI Root/Picker Screen/Scroll View/Grid/0");
+		Assert.True(RunUntil(() => (bool)SceneKit.Get(StartGameButton.Current, "_isSongReady") && Projection2.Current.ProjectionData != null), "the song was not analysed");
+		Tap("UI Root/MusicProgress Screen/Start");
+		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Game && DobozManager.Current != null && Time.timeSinceLevelLoad > 1), "no run");
+		var data = new PlayedGameData();
+		Assert.True(data.CanUpload);
+		EndGameScreenManager.Current.PlayAnimation(WebService.UploadResults(data).ContinueWith(w => MusiLocalUser.LocalUser.ForceUpdateQuest()), false);
+		Assert.True(RunUntil(() => EndGameScreenManager.Current.EndGameFinished), "the end screen did not finish");
+		return EndGameScreenManager.Current;
+	}
+
+	[Fact]
+	public void TheEndOfARunAppliesTheServersAnswer()
+	{
+		BootLoggedIn();
+		var user = MusiLocalUser.LocalUser;
+		var player = Server.GetPlayer(user.id);
+		// One more game finishes today's quest (play three games): the server rewards it with crystals.
+		player.QuestCurrent = 2;
+		int crystals = user.CrystalCount;
+		// The played tracks, seen before the run: none yet.
+		MainMenu.Current.rota.PressButton(MainMenuButtonType.Toplist);
+		Assert.True(RunUntil(() => HighscoresScreen.Current.PlayedList.CurrentList != null), "no played tracks");
+		Assert.Equal(0, HighscoresScreen.Current.PlayedList.CurrentList.Count);
+		Tap("UI Root/Highscores Screen/Back");
+		var end = FinishRun();
+		Assert.Equal(1, player.QuestIndex);
+		Assert.Equal(crystals + GameServerStandIn.GameServer.QuestReward, user.CrystalCount);
+		Assert.Equal(new[] { player.Coin, player.Crystal, player.Xp }, new[] { user.CoinCount, user.CrystalCount, user.XP });
+		Assert.Equal("1", end.EndScoreManager.CurrentPositionLabel.text);
+		Assert.True(RunUntil(() => user.UserQuest.Objective == Quest.ObjectiveType.NormalMode), "the next quest did not come");
+
+		// The reward screen counts the crystals up; the end screen's toplist button leads to the played tracks.
+		Tap("UI Root/Reward Screens/Reward Camera/Reward Screen/Box");
+		Assert.Equal("10", RewardScreenManager.Current.GetComponentInChildren<RewardBoxTapScript>().GemLabel.text);
+		Tap("UI Root/EndGame Screen/Bottom/Toplist");
+		Assert.True(RunUntil(() => MenuManager.Current != null && MenuManager.Current.ActiveScreen == HighscoresScreen.Current && HighscoresScreen.Current.PlayedList.CurrentList != null), "the toplist button did not open the played tracks");
+		Assert.Equal("Zalvora - First Flight", ((HighscoresScreen.TrackRow)HighscoresScreen.Current.PlayedList.Rows[0]).label.text);
+	}
+
+	[Fact]
+	public void ToplistListsBothPlayersInOrderWithTheOwnRowMarked()
+	{
+		BootLoggedIn();
+		Upload("other", "Other", 1500);
+		Upload(Server.GetPlayer(MusiLocalUser.LocalUser.id).MusId, "Me", 900);
+		var top = OpenToplist();
+		Assert.Equal(new[] { "Other", "Me" }, Names(top));
+		Assert.Equal(new[] { "1", "2" }, top.Rows.Select(r => ((HighscoreToplistRowScript)r).PlaceLabel.text));
+		Assert.Equal((Color)OwnRow, ((HighscoreToplistRowScript)top.Rows[1]).Background.color);
+		Assert.NotEqual((Color)OwnRow, ((HighscoreToplistRowScript)top.Rows[0]).Background.color);
+
+		// The friends filter asks only for the player and the platform's friends (none here).
+		Tap("UI Root/Toplist Screen/Friends");
+		Assert.True(RunUntil(() => top.Rows != null && top.Rows.Length == 1 && !top.CollidersLocked), "the friends filter did not narrow the list");
+		Assert.Equal(new[] { "Me" }, Names(top));
+	}
+
+	[Fact]
+	public void DeletingTheOwnGameRemovesItFromTheToplist()
+	{
+		BootLoggedIn();
+		Upload("other", "Other", 1500);
+		var me = Server.GetPlayer(MusiLocalUser.LocalUser.id);
+		Upload(me.MusId, "Me", 900);
+		var top = OpenToplist();
+		Tap("UI Root/Toplist Screen/Toplist/View/Grid/1");
+		// PopupBinder leaves the entry's popup unnamed; the dialogue asks before the delete.
+		Tap("UI Root//Window/Delete");
+		Tap("UI Root/DialogPopup/Window/Ok");
+		Assert.True(RunUntil(() => top.Rows != null && top.Rows.Length == 1 && !top.CollidersLocked && Popup.Current == null), "the game stayed on the toplist");
+		Assert.Equal(new[] { "Other" }, Names(top));
+		Assert.Empty(Server.GamesOf(me.Id));
+	}
+}
