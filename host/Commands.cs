@@ -1,4 +1,4 @@
-// The console commands: taps, typing, keys, tilt, frame control and the screen as text.
+// The console commands: taps, presses, drags, slides, typing, keys, tilt, frame control and the screen as text.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -37,6 +37,14 @@ public static class Commands
 		switch (cmd) {
 		case "tap":
 			return Tap(arg);
+		case "press":
+		case "release":
+			// A finger held on an object until release, as the steering halves need.
+			var held = Engine.FindByPath(arg);
+			if (held == null) {
+				return "no object at '" + arg + "'";
+			}
+			return UICamera.Press(held, cmd == "press") ? null : "'" + arg + "' does not take presses";
 		case "type":
 			return TypeText(arg);
 		case "key":
@@ -52,6 +60,16 @@ public static class Commands
 				return "usage: tilt <x> <y> <z>";
 			}
 			Engine.SetTilt(new Vector3(x, y, z));
+			return null;
+		case "slide":
+			// A slider dragged to a value from 0 to 1: the last word is the value, the rest the path.
+			int last = arg.LastIndexOf(' ');
+			float value;
+			var bar = last < 0 ? null : Engine.FindByPath(arg.Substring(0, last));
+			if (bar == null || bar.GetComponent<UIProgressBar>() == null || !Num(arg.Substring(last + 1), out value)) {
+				return "usage: slide <slider path> <0..1>";
+			}
+			bar.GetComponent<UIProgressBar>().value = value;
 			return null;
 		case "drag":
 			float x0, y0, dx, dy;

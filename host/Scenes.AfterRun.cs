@@ -164,8 +164,9 @@ public static partial class Scenes
 		tr.widget = track;
 		tr.label = Label(track.gameObject, "Title", "");
 		Set(hs.PlayedList, "Prefab", Prefab(track.gameObject).GetComponent<HighscoresScreen.TrackRow>());
-		Sprite(hs.gameObject, "Back", "Back").gameObject.AddComponent<PreviousScreenButton>();
-		Collider(hs.transform.Find("Back").gameObject);
+		var back = Sprite(hs.gameObject, "Back", "Back").gameObject;
+		Collider(back);
+		back.AddComponent<PreviousScreenButton>();
 
 		// Today's quest: the button on the main menu and its screen.
 		var qs = Obj("Quest Screen", ui, typeof(UIWidget));

@@ -1,7 +1,7 @@
 // The run (scene 2): GameWorld makes the music, the track, the ship, the cubes and the HUD; GameLink joins them to
-// the other parts of the scene. The meshes that the
-// game's models would give are made here: the game's own code reshapes them (TerrainManager, RunwayAnimation,
-// Lod0Builder) as it does the models, so each is made turned back by the turn that code gives it.
+// the other parts of the scene. The meshes that the game's models would give are made here: the game's own code
+// reshapes them (TerrainManager, RunwayAnimation, Lod0Builder) as it does the models, so each is made turned back
+// by the turn that code gives it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,10 +19,13 @@ public static partial class Scenes
 		Set(Add<FrameScheduler>(world, "Frame Scheduler"), "framePartitions", 4);
 		var music = Obj("Music", world, typeof(AudioSource), typeof(AudioSourcePlus));
 		Set(Add<GameSetup>(world, "Game Setup"), "MusicVolumeObj", music.GetComponent<AudioSource>());
+		// IngameInfo records the run as the scene closes, reading ScoreManager: it goes first.
 		Add<IngameInfo>(world, "Ingame Info");
+		var scores = Add<ScoreManager>(world, "Score Manager");
+		Set(scores, "AnimFab", Obj("Score Effect", scores.gameObject));
 
 		// The HUD wakes before the ship, which reads AddonIndicator.
-		var pause = GameHud(ui);
+		var pause = GameHud(ui, scores);
 
 		var ship = Add<Ship>(world, "Ship");
 		Set(Set(Set(ship, "FlashMaterial", Mat("Flash")), "LeftMargin", -16.666668f), "RightMargin", 16.666664f);
@@ -179,12 +182,11 @@ public static partial class Scenes
 	}
 
 	// The HUD, the steering halves, the pause menu and the curtain under the UI root; returns the pause button.
-	static PauseButton GameHud(GameObject ui)
+	static PauseButton GameHud(GameObject ui, ScoreManager scores)
 	{
 		var hud = Obj("HUD", ui);
 		var manager = hud.AddComponent<HUDManagerScript>();
-		var score = Label(hud, "Score", "0");
-		Set(Add<ScoreManager>(hud, "Score Manager"), "AnimFab", Obj("Score Effect", hud)).pontLabel = score;
+		var score = scores.pontLabel = Label(hud, "Score", "0");
 
 		var left = manager.LeftBar = Add<HUDLeftBarScript>(hud, "Combo Bar");
 		var comboLabel = Label(left.gameObject, "Combo", "1x");
@@ -198,11 +200,12 @@ public static partial class Scenes
 		top.ScaleTween = Tween<TweenScale>(score.gameObject);
 		var progress = Add<Animation>(top.gameObject, "Progress");
 		progress.AddState("TopBarAnimation", 1);
-		Set(Set(top, "_topLabel", score), "_barAnimation", progress);
+		Set(Set(Set(top, "_topLabel", score), "_barAnimation", progress), "_coloredBar", Sprite(top.gameObject, "Colored", "BarColored"));
 		FillComponentFields(top);
 
 		var gauge = Add<GaugeManager>(hud, "Gauge");
-		FillComponentFields(gauge);
+		gauge.GPS = Sprite(gauge.gameObject, "GPS", "GaugeGPS");
+		gauge._Gauge = Sprite(gauge.gameObject, "Gauge", "Gauge");
 		var boxes = new Animation[5];
 		gauge.GaugeParts = new UISprite[4];
 		for (int i = 0; i < boxes.Length; i++) {
@@ -245,8 +248,10 @@ public static partial class Scenes
 		feedback.Panel = feedback.gameObject.AddComponent<UIPanel>();
 		feedback.Positive = Label(feedback.gameObject, "Positive", "Great!").gameObject.AddComponent<Animation>();
 		feedback.Negative = Label(feedback.gameObject, "Negative", "Come on!").gameObject.AddComponent<Animation>();
-		feedback.Positive.AddState("Show", 1);
-		feedback.Negative.AddState("Show", 1);
+		foreach (var shown in new[] { feedback.Positive, feedback.Negative }) {
+			shown.AddState("Show", 1);
+			shown.GetComponent<UILabel>().alpha = 0;
+		}
 		feedback.twoD = true;
 
 		// The addon: its charge and ammo, and the trigger buttons that PressCast shows.

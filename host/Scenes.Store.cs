@@ -146,12 +146,24 @@ public static partial class Scenes
 		return root;
 	}
 
-	// The addon: fired by the trigger button (PressCast), once per interval (TimeLimit), shooting the cube ahead (Shooter).
+	// The addons. Addon1 shoots the bad cube ahead in its lane when the collision warning comes (CubeAutoCast), once per
+	// interval (TimeLimit); Shooter finds no target of its own, so it is not fired by the trigger. Addon2 is a boost
+	// (SwiftLane) whose charges the trigger button spends (PressCast).
 	static GameObject StAddonGamePrefab(string bundle)
 	{
 		var root = StRoot(bundle + "GamePrefab");
-		root.AddComponent<PressCast>();
-		root.AddComponent<TimeLimit>().UseInterval = bundle == "Addon1" ? 3f : 1.5f;
+		if (bundle == "Addon2") {
+			root.AddComponent<PressCast>();
+			root.AddComponent<TimeLimit>().UseInterval = 1.5f;
+			root.AddComponent<SwiftLane>().SpeedBonus = 1.5f;
+			return root;
+		}
+		var cast = root.AddComponent<CubeAutoCast>();
+		cast.CastType = CollisionWarningType.Distance;
+		cast.CastDistance = 150f;
+		cast.AllowCurrentLane = true;
+		cast.AllowBadCubes = true;
+		root.AddComponent<TimeLimit>().UseInterval = 3f;
 		var shooter = root.AddComponent<Shooter>();
 		shooter.Speed = 0.3f;
 		shooter.Fx = Clip(bundle + "Shot");

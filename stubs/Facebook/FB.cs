@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
@@ -92,8 +93,7 @@ namespace Facebook
 			}
 			string path = query.Split('?')[0];
 			if (method == HttpMethod.POST) {
-				Posts.Add(new KeyValuePair<string, Dictionary<string, string>>(query, formData == null ? new Dictionary<string, string>() : new Dictionary<string, string>(formData)));
-				Reply(callback, "{\"id\":\"" + Posts.Count + "\"}", null);
+				Reply(callback, Post(query, formData == null ? new Dictionary<string, string>() : new Dictionary<string, string>(formData)), null);
 			} else if (method == HttpMethod.GET && path == "/me") {
 				Hashtable me = new Hashtable();
 				me["id"] = UserId;
@@ -127,9 +127,16 @@ namespace Facebook
 				return true;
 			}
 			form.Remove("access_token");
-			Posts.Add(new KeyValuePair<string, Dictionary<string, string>>(uri.AbsolutePath, form));
-			reply = Encoding.UTF8.GetBytes("{\"id\":\"" + Posts.Count + "\"}");
+			reply = Encoding.UTF8.GetBytes(Post(uri.AbsolutePath, form));
 			return true;
+		}
+
+		// Keeps the post and logs it; the reply carries its id, its place in Posts.
+		static string Post(string path, Dictionary<string, string> form)
+		{
+			Posts.Add(new KeyValuePair<string, Dictionary<string, string>>(path, form));
+			Debug.Log("FB: posted " + path + " " + string.Join(" ", form.Select(f => f.Key + "=" + f.Value)));
+			return "{\"id\":\"" + Posts.Count + "\"}";
 		}
 
 		static void Reply(FacebookDelegate callback, string text, string error)

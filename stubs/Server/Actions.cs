@@ -111,8 +111,8 @@ namespace GameServerStandIn
 		void BuildCatalogue()
 		{
 			Item("ship-0", 0, Ship, "Starter", "Ship1", 0, ByCoin, 0, 1);
-			Item("ship-1", 1, Ship, "Falcon", "Ship2", 1500, ByCoin, 2, 1.5).AmmoBonus = 25;
-			Item("ship-2", 2, Ship, "Comet", "Ship3", 40, ByCrystal, 3, 2);
+			Item("ship-1", 1, Ship, "Falcon", "Ship2", 800, ByCoin, 0, 1.5).AmmoBonus = 25;
+			Item("ship-2", 2, Ship, "Comet", "Ship3", 1500, ByCoin, 0, 2);
 			Item("addon-10", 10, Addon, "Magnet", "Addon1", 400, ByCoin, 1, 3);
 			Item("addon-11", 11, Addon, "Magnet II", "Addon2", 15, ByCrystal, 2, 5).PrevItem = 10;
 			Item("ammo-20", 20, Ammo, "Ammo pack", "Ammo1", 100, ByCoin, 1, 50);

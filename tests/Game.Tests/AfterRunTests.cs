@@ -1,4 +1,5 @@
 using System.Linq;
+using MeldeNor.Networking;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
@@ -31,17 +32,21 @@ public class AfterRunTests : HostTest
 		Assert.Contains("game_id", reply);
 	}
 
-	// The ring's toplist button (turned to the front and pressed) lists the played tracks; the first (newest) opens its toplist.
-	ToplistContainer OpenToplist()
+	// A ring button pressed: the OnClick that EllipseRotation sends it once it has turned to the front.
+	static void Press(string button)
 	{
-		MainMenu.Current.rota.PressButton(MainMenuButtonType.Toplist);
-		Assert.True(RunUntil(() => HighscoresScreen.Current.PlayedList.CurrentList != null), "no played tracks");
-		Tap("UI Root/Highscores Screen/Played/View/Grid/0");
-		return Settled();
+		Engine.FindByPath("UI Root/MainMenu Screen/Ring/" + button).SendMessage("OnClick");
 	}
 
-	static ToplistContainer Settled()
+	// Two players' games on one song, the player's own scoring less; the song's toplist opened from the ring's played tracks.
+	ToplistContainer TwoPlayersToplist()
 	{
+		BootLoggedIn();
+		Upload("other", "Other", 1500);
+		Upload(Server.GetPlayer(MusiLocalUser.LocalUser.id).MusId, "Me", 900);
+		Press("Toplist");
+		Assert.True(RunUntil(() => HighscoresScreen.Current.PlayedList.CurrentList != null), "no played tracks");
+		Tap("UI Root/Highscores Screen/Played/View/Grid/0");
 		var top = ToplistContainer.Current;
 		Assert.True(RunUntil(() => top.Rows != null && !top.CollidersLocked), "the toplist did not fill");
 		return top;
@@ -52,11 +57,11 @@ public class AfterRunTests : HostTest
 		return top.Rows.Select(r => ((HighscoreToplistRowScript)r).label.text).ToArray();
 	}
 
-	// The bundled song picked and started; then the end of the run as DobozManager takes it after the last cube.
-	EndGameScreenManager FinishRun()
+	// The bundled song picked and started: the run's scene is up.
+	void StartRun()
 	{
 		MainMenuUp();
-		MainMenu.Current.rota.PressButton(MainMenuButtonType.SelectSong);
+		Press("SelectSong");
 		Assert.True(RunUntil(() => UICamera.CanReceive(Engine.FindByPath("UI Root/Picker Screen/Tabs/Bundled"))), "no picker");
 		Tap("UI Root/Picker Screen/Tabs/Bundled");
 		Assert.True(RunUntil(() => PickerManager.Current.Rows != null && PickerManager.Current.Rows[0].gameObject.activeInHierarchy), "no bundled song");
@@ -64,9 +69,14 @@ public class AfterRunTests : HostTest
 		Assert.True(RunUntil(() => (bool)SceneKit.Get(StartGameButton.Current, "_isSongReady") && Projection2.Current.ProjectionData != null), "the song was not analysed");
 		Tap("UI Root/MusicProgress Screen/Start");
 		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Game && DobozManager.Current != null && Time.timeSinceLevelLoad > 1), "no run");
+	}
+
+	// The end of the run as DobozManager takes it after the last cube: the result uploaded if it can be, then the end screen.
+	static EndGameScreenManager EndRun()
+	{
 		var data = new PlayedGameData();
-		Assert.True(data.CanUpload);
-		EndGameScreenManager.Current.PlayAnimation(WebService.UploadResults(data).ContinueWith(w => MusiLocalUser.LocalUser.ForceUpdateQuest()), false);
+		var work = data.CanUpload ? WebService.UploadResults(data).ContinueWith(w => MusiLocalUser.LocalUser.ForceUpdateQuest()) : null;
+		EndGameScreenManager.Current.PlayAnimation(work, false);
 		Assert.True(RunUntil(() => EndGameScreenManager.Current.EndGameFinished), "the end screen did not finish");
 		return EndGameScreenManager.Current;
 	}
@@ -81,11 +91,12 @@ public class AfterRunTests : HostTest
 		player.QuestCurrent = 2;
 		int crystals = user.CrystalCount;
 		// The played tracks, seen before the run: none yet.
-		MainMenu.Current.rota.PressButton(MainMenuButtonType.Toplist);
+		Press("Toplist");
 		Assert.True(RunUntil(() => HighscoresScreen.Current.PlayedList.CurrentList != null), "no played tracks");
 		Assert.Equal(0, HighscoresScreen.Current.PlayedList.CurrentList.Count);
 		Tap("UI Root/Highscores Screen/Back");
-		var end = FinishRun();
+		StartRun();
+		var end = EndRun();
 		Assert.Equal(1, player.QuestIndex);
 		Assert.Equal(crystals + GameServerStandIn.GameServer.QuestReward, user.CrystalCount);
 		Assert.Equal(new[] { player.Coin, player.Crystal, player.Xp }, new[] { user.CoinCount, user.CrystalCount, user.XP });
@@ -101,12 +112,27 @@ public class AfterRunTests : HostTest
 	}
 
 	[Fact]
-	public void ToplistListsBothPlayersInOrderWithTheOwnRowMarked()
+	public void WithoutTheServerTheEndScreenShowsTheRunsOwnScore()
 	{
 		BootLoggedIn();
-		Upload("other", "Other", 1500);
-		Upload(Server.GetPlayer(MusiLocalUser.LocalUser.id).MusId, "Me", 900);
-		var top = OpenToplist();
+		var user = MusiLocalUser.LocalUser;
+		int coins = user.CoinCount, xp = user.XP;
+		StartRun();
+		Server.Stop();
+		Assert.True(RunUntil(() => NetworkController.Current.Status != NetworkStatus.Online), "the game did not notice the server is gone");
+		Assert.True(Everyplay.IsRecording());
+		var end = EndRun();
+		Assert.True(RunUntil(() => !Everyplay.IsRecording()), "the finished end screen did not stop the recording");
+		Assert.Equal(IngameInfo.Current.Point.ToString(), end.EndScoreManager.OfflineScoreLabel.text);
+		Assert.Equal(IngameInfo.Current.MaxPoint.ToString(), end.EndScoreManager.OfflineMaxScoreLabel.text);
+		Assert.Equal(new[] { coins, xp }, new[] { user.CoinCount, user.XP });
+		Assert.False(end.ToplistButton.GetComponent<BoxCollider>().enabled);
+	}
+
+	[Fact]
+	public void ToplistListsBothPlayersInOrderWithTheOwnRowMarked()
+	{
+		var top = TwoPlayersToplist();
 		Assert.Equal(new[] { "Other", "Me" }, Names(top));
 		Assert.Equal(new[] { "1", "2" }, top.Rows.Select(r => ((HighscoreToplistRowScript)r).PlaceLabel.text));
 		Assert.Equal((Color)OwnRow, ((HighscoreToplistRowScript)top.Rows[1]).Background.color);
@@ -121,17 +147,13 @@ public class AfterRunTests : HostTest
 	[Fact]
 	public void DeletingTheOwnGameRemovesItFromTheToplist()
 	{
-		BootLoggedIn();
-		Upload("other", "Other", 1500);
-		var me = Server.GetPlayer(MusiLocalUser.LocalUser.id);
-		Upload(me.MusId, "Me", 900);
-		var top = OpenToplist();
+		var top = TwoPlayersToplist();
 		Tap("UI Root/Toplist Screen/Toplist/View/Grid/1");
 		// PopupBinder leaves the entry's popup unnamed; the dialogue asks before the delete.
 		Tap("UI Root//Window/Delete");
 		Tap("UI Root/DialogPopup/Window/Ok");
 		Assert.True(RunUntil(() => top.Rows != null && top.Rows.Length == 1 && !top.CollidersLocked && Popup.Current == null), "the game stayed on the toplist");
 		Assert.Equal(new[] { "Other" }, Names(top));
-		Assert.Empty(Server.GamesOf(me.Id));
+		Assert.Empty(Server.GamesOf(MusiLocalUser.LocalUser.id));
 	}
 }

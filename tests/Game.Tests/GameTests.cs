@@ -52,7 +52,8 @@ public class GameTests : HostTest
 		MainMenu.Current.rota.PressButton(MainMenuButtonType.SelectSong);
 		Assert.True(RunUntil(() => UICamera.CanReceive(Engine.FindByPath(Row))), "the song is not listed");
 		Tap(Row);
-		Assert.True(RunUntil(() => StartGameButton.Current != null && (bool)SceneKit.Get(StartGameButton.Current, "_isSongReady"), 60), "no analysis");
+		// Start once the track's preview is drawn: the result upload sends it.
+		Assert.True(RunUntil(() => Projection2.Current != null && Projection2.Current.CurrentProjection != null, 60), "no analysis");
 		Tap(Start);
 		Assert.True(RunUntil(() => Control.Current != null && AudioSourcePlus.Current.isPlaying), "the run did not start");
 	}
@@ -136,6 +137,7 @@ public class GameTests : HostTest
 		Assert.Equal(hits.Count(c => c.Type == KockaType.Gonosz), IngameInfo.Current.NumberOfBlockCubeCollected);
 		Assert.Equal(score, (int)ScoreManager.Current.RealScore);
 		Assert.Equal(combo, HUDManagerScript.Current.LeftBar.ComboLevel);
+		Assert.Equal(score.ToString(), Engine.FindByPath("UI Root/HUD/Score").GetComponent<UILabel>().text);
 		Assert.True(RunUntil(() => Server.GamesOf(MusiLocalUser.LocalUser.id).Length == 1), "no result uploaded");
 		Assert.Equal(score, Server.GamesOf(MusiLocalUser.LocalUser.id)[0].Score);
 	}
@@ -188,6 +190,19 @@ public class GameTests : HostTest
 		Assert.Equal(block + 1, IngameInfo.Current.NumberOfBlockCubeCollected);
 		Assert.True(level > 0 && bar.ComboLevel == 1, "the good cubes should have filled the bar");
 		Assert.Equal(level - (float)SceneKit.Get(bar, "_decrementValue"), (float)SceneKit.Get(bar, "_targetLevel"), 4);
+	}
+
+	[Fact]
+	public void TiltSteersTheShipInTiltMode()
+	{
+		StartRun();
+		Settings.controlMode = ControlMode.Tilt;
+		Engine.SetTilt(new Vector3(1, 0, 0));
+		Frames(10);
+		Assert.Equal(16.666664f, Ship.Current.ShipOffset);
+		Engine.SetTilt(new Vector3(-0.5f, 0, 0));
+		Frames(10);
+		Assert.Equal(-16.666668f, Ship.Current.ShipOffset);
 	}
 
 	public override void Dispose()

@@ -1,5 +1,5 @@
-using System;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Hosting;
@@ -72,14 +72,14 @@ public class StoreTests : HostTest
 		Assert.Equal(new[] { "Magnet" }, Tab("Addon"));
 		Assert.Equal(new[] { "Booster", "Ammo pack" }, Tab("Consumables"));
 		Assert.Equal(3, Tab("Crystal").Length);
-		Assert.Equal(new[] { "Starter", "Comet", "Falcon" }, Tab("Ship"));
+		Assert.Equal(new[] { "Starter", "Falcon", "Comet" }, Tab("Ship"));
 
 		Centre("Falcon");
 		Tap(Row + "Buy");
 		Assert.True(RunUntil(() => player.ActiveShip == "ship-1"), "the server did not equip the new ship");
 		Assert.Contains("ship-1", player.Owned);
-		Assert.Equal(500, player.Coin);
-		Assert.Equal(500, MusiLocalUser.LocalUser.CoinCount);
+		Assert.Equal(1200, player.Coin);
+		Assert.Equal(1200, MusiLocalUser.LocalUser.CoinCount);
 		Assert.Equal(1, AssetManager.ActiveShip.Id);
 		Assert.Equal("Equipped", Settled().EquipButton.Label.text);
 
@@ -107,14 +107,14 @@ public class StoreTests : HostTest
 	{
 		var player = BootAs(1000, 3200);
 		Tab("Ship");
-		Centre("Falcon");
+		Centre("Comet");
 		Tap(Row + "Buy");
 		Assert.True(RunUntil(() => Engine.FindByPath("UI Root/Popup/Window/Title") != null), "no popup");
 		Assert.Equal("NotEnoughCoins", Engine.FindByPath("UI Root/Popup/Window/Title").GetComponent<UILabel>().text);
-		Assert.Equal(PurchaseResult.NotEnoughtMoney, Buy(1));
+		Assert.Equal(PurchaseResult.NotEnoughtMoney, Buy(2));
 		Assert.Equal(1000, player.Coin);
-		Assert.DoesNotContain("ship-1", player.Owned);
-		Assert.False(AssetManager.Current.GetItemById(1).PlayerHas);
+		Assert.DoesNotContain("ship-2", player.Owned);
+		Assert.False(AssetManager.Current.GetItemById(2).PlayerHas);
 	}
 
 	[Fact]
@@ -143,6 +143,8 @@ public class StoreTests : HostTest
 	[Fact]
 	public void APaidPurchaseIsGrantedOnceTheServerAcceptsItAndARefusedOneIsKeptForARetry()
 	{
+		// The billing stand-in outlives the engine: drop the handlers of earlier tests' IAPRegisters, as a new process would.
+		typeof(UM_InAppPurchaseManager).GetField("OnPurchaseFlowFinishedAction", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		var player = BootAs(0, 0);
 		int crystals = player.Crystal;
 		var billing = UM_InAppPurchaseManager.instance;

@@ -11,16 +11,19 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts each test on a fresh engine with its own data folder, on a thread that counts as the
+/// Starts each test on a fresh engine with an empty data folder, on a thread that counts as the
 /// game's main thread.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
-	protected readonly string DataPath;
+	// One folder for the whole run, since the game keeps paths in it from its first start on.
+	protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 	protected EngineTest()
 	{
-		DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		if (Directory.Exists(DataPath)) {
+			Directory.Delete(DataPath, true);
+		}
 		Directory.CreateDirectory(DataPath);
 		Engine.DataPath = DataPath;
 		Engine.Reset();
@@ -36,6 +39,7 @@ public abstract class EngineTest : IDisposable
 
 	static EngineTest()
 	{
+		Engine.DataPath = DataPath;
 		const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		foreach (var type in typeof(Work).Assembly.GetTypes()) {
 			if (type.ContainsGenericParameters) {

@@ -60,7 +60,7 @@ public class TutorialTests : HostTest
 		Assert.True(RunUntil(() => lesson.gameObject.activeSelf), lesson.name + " did not show");
 		for (int i = 0; i < 12 && lesson.gameObject.activeSelf; i++) {
 			Hold(i / 2 % 2 == 0 ? "Left" : "Right");
-			RunUntil(() => false, 0.2f);
+			Frames(10);
 		}
 		Assert.False(lesson.gameObject.activeSelf, lesson.name + " did not close");
 	}
@@ -129,11 +129,13 @@ public class TutorialTests : HostTest
 	[Fact]
 	public void AchievementTierIsReachedWhenTheCountMeetsItsTargetAndKeptOverARestart()
 	{
-		// 1336 of the 1337 cubes of the first tier collected before; the tutorial's first cube is in every lane.
+		// 1336 of the 1337 cubes of the first tier collected before (PointCubes, kept under the local player's empty id);
+		// the tutorial's first cube is in every lane.
 		P31Prefs.setInt("Bin05", 1336);
 		NewPlayer();
 		Assert.Equal("PointCubeEasy", PointCubeTier());
-		PlayTutorial(StartRun(), "Tap", () => Settings.PointCubes >= 1337);
+		PlayTutorial(StartRun(), "Tap", () => IngameInfo.Current.NumberOfPointCubeCollected > 0);
+		Assert.Equal(1337, Settings.PointCubes);
 		Assert.Equal("PointCubeMedium", PointCubeTier());
 
 		Restart();
