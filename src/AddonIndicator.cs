@@ -13,7 +13,7 @@ public class AddonIndicator : MonoBehaviour
         Current = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         Current = null;
     }

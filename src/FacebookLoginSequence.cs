@@ -98,7 +98,7 @@ public class FacebookLoginSequence : MonoBehaviour {
 	/// <summary>
 	/// Removes LoginSuccessful from the network status callbacks.
 	/// </summary>
-	void OnDestory() {
+	void OnDestroy() {
 		NetworkController.RemoveMethod (LoginSuccessful);
 	}
 } //FacebookLoginSequence

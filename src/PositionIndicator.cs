@@ -29,7 +29,7 @@ public class IngamePositionIndicator : MonoBehaviour {
 
 	#endregion
 
-	public void OnDestory() {
+	public void OnDestroy() {
 		Current = null;
 
 		if (_getServerData != null) {

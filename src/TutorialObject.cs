@@ -82,7 +82,7 @@ internal class TutorialObject : MonoBehaviour
         }
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         if ( _callback != null )
         {

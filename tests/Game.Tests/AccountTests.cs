@@ -17,17 +17,6 @@ public class AccountTests : HostTest
 
 	static string Text(string path) { return Engine.FindByPath(path).GetComponent<UILabel>().text; }
 
-	// HostTest.Restart, with the game pointed at the server again as the host's Setup does at every start.
-	void RestartOnServer()
-	{
-		Engine.Quit();
-		Engine.Reset();
-		ResetGameStatics();
-		Utils.IsMainThread = true;
-		Scenes.UseServer(Server.BaseUrl);
-		Boot();
-	}
-
 	// What the host's "type" does: the text into the UIInput, then Enter.
 	static void Type(string path, string text)
 	{
@@ -85,7 +74,7 @@ public class AccountTests : HostTest
 		string id = MusiLocalUser.LocalUser.id;
 
 		// The next start goes straight to the menu, logged in as the same player.
-		RestartOnServer();
+		Restart();
 		Assert.Equal(SocialPlatformType.Facebook, Settings.SocialPlatform);
 		Assert.Equal("Nicky", Settings.Username);
 		Assert.True(RunUntil(() => Online() && Opened("MainMenu Screen")), "no login after the restart");
@@ -128,7 +117,7 @@ public class AccountTests : HostTest
 		Tap(Screen + "Language Bar/Russian");
 		Assert.Equal("Настройки", Text(Screen + "Title"));
 
-		RestartOnServer();
+		Restart();
 		Assert.Equal(0.25f, Settings.MusicVolume);
 		Assert.False(Settings.SoundEnabled);
 		Assert.Equal(ControlMode.Tilt, Settings.controlMode);

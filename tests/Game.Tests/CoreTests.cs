@@ -29,17 +29,6 @@ public class CoreTests : HostTest
 		Assert.True(RunUntil(() => !MainMenu.Current.rota.needLerp, 5), "the ring did not settle");
 	}
 
-	// HostTest.Restart, pointing the game at the server again as the host's Setup does at every start.
-	void RestartOnServer()
-	{
-		Engine.Quit();
-		Engine.Reset();
-		ResetGameStatics();
-		Utils.IsMainThread = true;
-		Scenes.UseServer(Server.BaseUrl);
-		Boot();
-	}
-
 	[Fact]
 	public void LoginGetsTheServersPlayerAndARestartKeepsIt()
 	{
@@ -53,7 +42,7 @@ public class CoreTests : HostTest
 		Assert.Equal(new[] { player.Coin, player.Crystal, player.Ammo, player.Booster, player.Xp },
 			new[] { user.CoinCount, user.CrystalCount, user.AmmoCount, user.BoosterCount, user.XP });
 
-		RestartOnServer();
+		Restart();
 		Assert.True(RunUntil(() => NetworkController.Current.Status == NetworkStatus.Online), "no login after the restart");
 		Assert.Equal(player.Id, MusiLocalUser.LocalUser.id);
 		Assert.Single(Server.Players);
