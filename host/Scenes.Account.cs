@@ -188,6 +188,9 @@ public static partial class Scenes
 		var support = Label(h, "Support", "").gameObject.AddComponent<HelpSupportDisplay>();
 		Set(support, "VersionLocalizationKey", "*Version*");
 		Set(support, "ServerAddressLocalizationKey", "*Server*");
+		// The game's page, the one the like popup opens.
+		var page = Button(h, "Facebook Page", null, null, "Facebook");
+		page.gameObject.AddComponent<OpenURL>().URLToOpen = "https://m.facebook.com/meldenorltd";
 		var view = Obj("Scroll View", h, typeof(UIPanel), typeof(UIScrollView));
 		var table = Add<UITable>(view, "Table");
 		var topics = new[] { "Controls", "Offline", "Account" };
