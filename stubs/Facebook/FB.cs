@@ -74,8 +74,7 @@ namespace Facebook
 				Reply(callback, null, "FB.Init has not been called");
 				return;
 			}
-			string name = Environment.GetEnvironmentVariable("GAME_USER");
-			userName = string.IsNullOrEmpty(name) ? "player" : name;
+			userName = UnityEngine.Hosting.Engine.UserName;
 			Debug.Log("FB: logged in as " + userName + " (" + scope + ")");
 			Reply(callback, global::MiniJSON.jsonEncode(new Hashtable { { "user_id", UserId }, { "access_token", AccessToken } }), null);
 		}

@@ -131,21 +131,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
-
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) {
-			comp = go.AddComponent<T>();
-		}
-		comp.mStarted = false;
-		comp.mFactor = 0f;
-		comp.mDirection = 1f;
-		comp.duration = duration;
-		comp.style = Style.Once;
-		comp.enabled = true;
-		return comp;
-	}
 }
 
 public class TweenAlpha : UITweener
@@ -167,14 +152,6 @@ public class TweenAlpha : UITweener
 	public float value { get { return rect != null ? rect.alpha : 1f; } set { if (rect != null) rect.alpha = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-	{
-		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
-		comp.to = alpha;
-		return comp;
-	}
 }
 
 public class TweenColor : UITweener
@@ -213,14 +190,6 @@ public class TweenPosition : UITweener
 	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Vector3.Lerp(from, to, factor); }
-
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = comp.value;
-		comp.to = pos;
-		return comp;
-	}
 }
 
 public class TweenScale : UITweener
@@ -231,14 +200,6 @@ public class TweenScale : UITweener
 	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Vector3.Lerp(from, to, factor); }
-
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-	{
-		TweenScale comp = Begin<TweenScale>(go, duration);
-		comp.from = comp.value;
-		comp.to = scale;
-		return comp;
-	}
 }
 
 // Moves between two transforms' world positions and local scales (rotation is not tweened).
@@ -298,18 +259,5 @@ public class SpringPosition : MonoBehaviour
 		} else {
 			transform.localPosition = pos;
 		}
-	}
-
-	public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
-	{
-		SpringPosition sp = go.GetComponent<SpringPosition>();
-		if (sp == null) {
-			sp = go.AddComponent<SpringPosition>();
-		}
-		sp.target = pos;
-		sp.strength = strength;
-		sp.onFinished = null;
-		sp.enabled = true;
-		return sp;
 	}
 }

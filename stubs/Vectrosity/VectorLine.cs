@@ -22,8 +22,6 @@ public class VectorLine
 	public LineType lineType;
 	public Joins joins;
 	public GameObject vectorObject;
-	public Transform drawTransform;
-	public int drawCount;
 
 	public VectorLine(string name, Vector2[] points, Material material, float width, LineType lineType = LineType.Discrete, Joins joins = Joins.None)
 		: this(name, material, width, lineType, joins)
@@ -48,13 +46,9 @@ public class VectorLine
 
 	public void Draw()
 	{
-		drawCount++;
 	}
 
-	// Draws the 3D points in the space of the given transform.
 	public void Draw3D(Transform transform)
 	{
-		drawTransform = transform;
-		drawCount++;
 	}
 }

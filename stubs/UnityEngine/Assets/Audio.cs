@@ -61,8 +61,6 @@ namespace UnityEngine
 		public bool loop;
 
 		// Host/test hooks: the last clip given to PlayOneShot, and how many frames the clip's reader has delivered.
-		public AudioClip LastOneShot { get; private set; }
-		public long FramesRead { get { lock (_sync) { return _readFrames; } } }
 
 		static float Now { get { return Time.unscaledTime; } }
 
@@ -184,7 +182,6 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1)
 		{
-			LastOneShot = clip;
 		}
 
 		// Pulls the clip's samples through its reader callback a little ahead of the play position, as

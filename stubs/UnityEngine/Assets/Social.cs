@@ -164,9 +164,7 @@ namespace UnityEngine.SocialPlatforms.Impl
 
 	public class LocalUser : UserProfile, ILocalUser
 	{
-		static string Name { get { return Environment.GetEnvironmentVariable("GAME_USER") is string s && s.Length > 0 ? s : "player"; } }
-
-		public LocalUser() : base(Name, Name, false)
+		public LocalUser() : base(Hosting.Engine.UserName, Hosting.Engine.UserName, false)
 		{
 		}
 
@@ -217,11 +215,8 @@ namespace UnityEngine.SocialPlatforms.GameCenter
 {
 	public class GameCenterPlatform : Local
 	{
-		public static bool ShowsCompletionBanner { get; private set; }
-
 		public static void ShowDefaultAchievementCompletionBanner(bool value)
 		{
-			ShowsCompletionBanner = value;
 		}
 	}
 }

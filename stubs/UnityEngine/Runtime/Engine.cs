@@ -29,6 +29,14 @@ namespace UnityEngine.Hosting
 		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+		// The local identity the sign-in stand-ins (Facebook, Game Center) answer with: GAME_USER, default "player".
+		public static string UserName {
+			get {
+				var env = Environment.GetEnvironmentVariable("GAME_USER");
+				return string.IsNullOrEmpty(env) ? "player" : env;
+			}
+		}
+
 		// The data folder (persistentDataPath, playerprefs.txt): GAME_DATA, default ./data; made absolute and created.
 		public static string DataPath {
 			get {
@@ -197,14 +205,12 @@ namespace UnityEngine.Hosting
 		public static void PressKey(KeyCode key) { Input.Press(key); }
 		// Mouse button 0 and the one touch it makes (Began, Moved/Stationary, Ended), from the next frame.
 		public static void SetMouse(Vector2 position, bool down) { Input.SetMouse(position, down); }
-		public static void SetAcceleration(Vector3 acceleration) { Input.acceleration = acceleration; }
 		// The host's "tilt x y z": the gravity the gyro reports (when enabled) and the accelerometer.
 		public static void SetTilt(Vector3 gravity)
 		{
 			Input.gyro.gravityValue = gravity;
 			Input.acceleration = gravity;
 		}
-		public static void SetGyroAttitude(Quaternion attitude) { Input.gyro.attitudeValue = attitude; }
 
 		// Lifecycle.
 		internal static void Awaken(Component c)
