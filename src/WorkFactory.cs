@@ -114,7 +114,8 @@ internal class WorkFactory : MonoBehaviour
 	static bool FilterWorkPredicate(StackFrame frame)
 	{
 		// .NET gives frames without a method (null), which are left out.
-		var type = frame.GetMethod() == null ? null : frame.GetMethod().DeclaringType;
+		var method = frame.GetMethod();
+		var type = method == null ? null : method.DeclaringType;
 		return type != null && type != typeof(Work)
 			&& type != typeof(WorkInterpreter)
 			&& type.Name != "Work`1"; // hack. (type == typeof(Work<>)) won't compile.
