@@ -10,6 +10,15 @@ public static class SceneKit
 {
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+	// A tween the game's code plays: added switched off, as the scene held it until then.
+	public static T Tween<T>(GameObject go, float duration = 1f) where T : UITweener
+	{
+		var t = go.AddComponent<T>();
+		t.duration = duration;
+		t.enabled = false;
+		return t;
+	}
+
 	// A new object under parent (null: a scene root) with the components in order.
 	public static GameObject Obj(string name, GameObject parent, params Type[] components)
 	{

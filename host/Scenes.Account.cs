@@ -23,7 +23,7 @@ public static partial class Scenes
 		if (ring != null && ring.Buttons != null && ring.Buttons.Length > (int)MainMenuButtonType.Settings) {
 			var open = ring.Buttons[(int)MainMenuButtonType.Settings].gameObject.AddComponent<SettingsOpen>();
 			Set(open, "Binder", binding);
-			open.ScaleAnimation = AcTween<TweenScale>(open.gameObject, 0.2f);
+			open.ScaleAnimation = Tween<TweenScale>(open.gameObject, 0.2f);
 			open.ScaleAnimation.to = new Vector3(1.1f, 1.1f, 1f);
 		}
 		var offline = Sprite(main != null ? main.gameObject : ui, "Offline Mode", "OfflineMode");
@@ -87,7 +87,7 @@ public static partial class Scenes
 	{
 		var go = Obj("Settings Screen", ui, typeof(UIPanel));
 		var screen = go.AddComponent<SettingsScreen>();
-		var fade = AcTween<TweenAlpha>(go, 0.3f);
+		var fade = Tween<TweenAlpha>(go, 0.3f);
 		fade.from = 0;
 		screen.Tweens = new UITweener[] { fade };
 		AcText(go, "Title", "*Settings*");
@@ -138,7 +138,7 @@ public static partial class Scenes
 		var language = AcTab<LanguageBarScript>(tabs, go, screen, "Language");
 		foreach (var lang in AcLanguages) {
 			var b = Button(language.gameObject, lang, null, null, lang).gameObject;
-			var light = AcTween<TweenColor>(Sprite(b, "Light", "Light").gameObject, 0.5f);
+			var light = Tween<TweenColor>(Sprite(b, "Light", "Light").gameObject, 0.5f);
 			var pulse = b.AddComponent<PulseLight>();
 			Set(pulse, "pulseTween", light);
 			Set(pulse, "From", new Color(1, 1, 1, 0.6f));
@@ -173,9 +173,9 @@ public static partial class Scenes
 		tab.ColorTween = AcColorTween(button.gameObject);
 		var bar = Obj(name + " Bar", screen, typeof(UIWidget));
 		tab.Barscript = bar.AddComponent<T>();
-		tab.AlphaTween = AcTween<TweenAlpha>(bar, 0.2f);
+		tab.AlphaTween = Tween<TweenAlpha>(bar, 0.2f);
 		tab.AlphaTween.to = 0;
-		tab.MoveTween = AcTween<TweenPosition>(bar, 0.2f);
+		tab.MoveTween = Tween<TweenPosition>(bar, 0.2f);
 		tab.MoveTween.from = new Vector3(40, 0, 0);
 		bar.SetActive(false);
 		return (T)tab.Barscript;
@@ -211,7 +211,7 @@ public static partial class Scenes
 		Set(help, "_labels", labels);
 
 		var text = Obj("Help Text", h).AddComponent<HelpTextContainerBinding>();
-		text.BindedPanel = AcTween<TweenPosition>(text.gameObject, 0.3f);
+		text.BindedPanel = Tween<TweenPosition>(text.gameObject, 0.3f);
 		text.label = AcText(text.gameObject, "Text", "");
 		text.text = text.label.GetComponent<UILocalize>();
 		text.title = AcText(text.gameObject, "Title", "").GetComponent<UILocalize>();
@@ -319,17 +319,10 @@ public static partial class Scenes
 		return label;
 	}
 
-	static T AcTween<T>(GameObject go, float duration) where T : UITweener
-	{
-		var t = go.AddComponent<T>();
-		t.duration = duration;
-		t.enabled = false;
-		return t;
-	}
 
 	static TweenColor AcColorTween(GameObject go)
 	{
-		var t = AcTween<TweenColor>(go, 0.2f);
+		var t = Tween<TweenColor>(go, 0.2f);
 		t.from = new Color(0.5f, 0.5f, 0.5f);
 		return t;
 	}

@@ -33,13 +33,13 @@ public static partial class Scenes
 		end.BlackOverlay = ArFade(Sprite(root, "BlackOverlay", "BlackOverlay").gameObject, 0f, 0.8f);
 		end.AnimationCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		end.TopWidget = Add<UIWidget>(root, "Top");
-		end.TopTween = ArTween<TweenPosition>(end.TopWidget.gameObject);
+		end.TopTween = Tween<TweenPosition>(end.TopWidget.gameObject, 0.3f);
 		end.ArtistAndTitleLabel = Label(end.TopWidget.gameObject, "ArtistAndTitle", "");
 		end.BottomWidget = Add<UIWidget>(root, "Bottom");
-		end.BottomTween = ArTween<TweenPosition>(end.BottomWidget.gameObject);
+		end.BottomTween = Tween<TweenPosition>(end.BottomWidget.gameObject, 0.3f);
 		var middle = Add<UIWidget>(root, "Middle");
 		middle.height = 0;
-		end.MiddleOpener = ArTween<TweenHeight>(middle.gameObject);
+		end.MiddleOpener = Tween<TweenHeight>(middle.gameObject, 0.3f);
 		end.MiddleOpener.from = 0;
 		end.MiddleOpener.to = 400;
 		end.MiddleSplitter = Sprite(middle.gameObject, "Splitter", "MiddleSplitter");
@@ -80,7 +80,7 @@ public static partial class Scenes
 		coin.Fader = ArFade(coin.gameObject, 0f, 1f);
 		coin.GainedCoins = Label(coin.gameObject, "Gained", "0");
 		coin.BoostedCoins = Label(coin.gameObject, "Boosted", "+0");
-		coin.Pulse = ArTween<TweenScale>(Button(coin.gameObject, "Booster", coin, "BoosterClicked").gameObject);
+		coin.Pulse = Tween<TweenScale>(Button(coin.gameObject, "Booster", coin, "BoosterClicked").gameObject, 0.3f);
 		coin.Pulse.to = new Vector3(1.2f, 1.2f, 1f);
 		end.Coin = coin;
 
@@ -126,14 +126,14 @@ public static partial class Scenes
 		var rs = row.gameObject.AddComponent<HighscoreToplistRowScript>();
 		rs.thisSprite = rs.Background = row;
 		rs.widget = row;
-		rs.Tween = ArTween<TweenPosition>(row.gameObject);
+		rs.Tween = Tween<TweenPosition>(row.gameObject, 0.3f);
 		rs.PlaceLabel = Label(row.gameObject, "Place", "");
 		rs.label = Label(row.gameObject, "Name", "");
 		rs.ScoreLabel = Label(row.gameObject, "Score", "");
 		Set(top, "Prefab", Prefab(row.gameObject).GetComponent<HighscoreToplistRowScript>());
 		var notice = Obj("NoResult", null).AddComponent<NoResultTween>();
 		notice.Distance = 600f;
-		notice.Tween = ArTween<TweenPosition>(Label(notice.gameObject, "Notice", "No results").gameObject);
+		notice.Tween = Tween<TweenPosition>(Label(notice.gameObject, "Notice", "No results").gameObject, 0.3f);
 		top.NoResultPrefab = Prefab(notice.gameObject).GetComponent<NoResultTween>();
 		var diffs = new[] { "Easy", "Normal", "Hard" };
 		top.DiffIndicators = new TweenColor[diffs.Length];
@@ -141,7 +141,7 @@ public static partial class Scenes
 			int d = i;
 			var tab = Button(root, diffs[i], null, null);
 			EventDelegate.Add(tab.onClick, () => top.SetDiff(d));
-			top.DiffIndicators[i] = ArTween<TweenColor>(tab.gameObject);
+			top.DiffIndicators[i] = Tween<TweenColor>(tab.gameObject, 0.3f);
 			top.DiffIndicators[i].to = new Color(1f, 0.9f, 0.2f);
 		}
 		top.Global = ArFilter(root, "Global", ToplistContainer.ToplistType.Global);
@@ -238,20 +238,13 @@ public static partial class Scenes
 	}
 
 	// A tween as scenes hold them: off until played.
-	static T ArTween<T>(GameObject go) where T : UITweener
-	{
-		var t = go.AddComponent<T>();
-		t.duration = 0.3f;
-		t.enabled = false;
-		return t;
-	}
 
 	// A widget faded from one alpha to another, starting at the first.
 	static TweenAlpha ArFade(GameObject go, float from, float to)
 	{
 		var w = go.GetComponent<UIRect>() ?? go.AddComponent<UIWidget>();
 		w.alpha = from;
-		var t = ArTween<TweenAlpha>(go);
+		var t = Tween<TweenAlpha>(go, 0.3f);
 		t.from = from;
 		t.to = to;
 		return t;
@@ -311,7 +304,7 @@ public static partial class Scenes
 		Collider(go);
 		var filter = go.AddComponent<ToplistFilter>();
 		filter.Type = type;
-		filter.Tween = ArTween<TweenColor>(go);
+		filter.Tween = Tween<TweenColor>(go, 0.3f);
 		filter.Tween.to = new Color(1f, 0.9f, 0.2f);
 		return filter;
 	}

@@ -34,11 +34,9 @@ public static partial class Scenes
 		extend.NoUserImage = new Texture2D(2, 2) { name = "NoUserImage" };
 
 		var screen = Obj("MainMenu Screen", ui, typeof(UIPanel));
-		var fade = screen.AddComponent<TweenAlpha>();
+		var fade = Tween<TweenAlpha>(screen, 0.25f);
 		fade.from = 0;
 		fade.to = 1;
-		fade.duration = 0.25f;
-		fade.enabled = false;
 		screen.AddComponent<TweenAnimatedScreen>().Tweens = new UITweener[] { fade };
 		manager.StartScreen = screen.GetComponent<MenuScreen>();
 
@@ -84,11 +82,10 @@ public static partial class Scenes
 			ring.Lights[i] = Sprite(b, "Light", "ButtonLight");
 			ring.Circles[i] = Sprite(b, "Circle", "ButtonCircle");
 			ring.PulseLights[i] = Sprite(b, "PulseLight", "PulseLight");
-			var pulse = ring.PulseLights[i].gameObject.AddComponent<TweenColor>();
+			var pulse = Tween<TweenColor>(ring.PulseLights[i].gameObject);
 			pulse.from = Color.white;
 			pulse.to = new Color(1, 1, 1, 0);
 			pulse.style = UITweener.Style.PingPong;
-			pulse.enabled = false;
 			ring.Labels[i] = Label(b, "Label", RingLabels[i]);
 			ring.Reflections[i] = Sprite(b, "Reflection", "ButtonReflection");
 			b.AddComponent<OnClickPlaySound>().SoundToPlay = Sound.ClickSound;
@@ -99,10 +96,9 @@ public static partial class Scenes
 			}
 		}
 		var badge = Sprite(ring.Buttons[(int)MainMenuButtonType.Store].gameObject, "Badge", "NewBadge");
-		var show = badge.gameObject.AddComponent<TweenAlpha>();
+		var show = Tween<TweenAlpha>(badge.gameObject);
 		show.from = 0;
 		show.to = 1;
-		show.enabled = false;
 		badge.alpha = 0;
 		ring.Badges[(int)MainMenuButtonType.Store] = badge;
 

@@ -310,12 +310,6 @@ public static partial class Scenes
 	}
 
 	// A tween as the scene holds it: off until the code plays it.
-	static T Tween<T>(GameObject go) where T : UITweener
-	{
-		var t = go.AddComponent<T>();
-		t.enabled = false;
-		return t;
-	}
 
 	static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
 

@@ -81,7 +81,7 @@ public static partial class Scenes
 		var none = Label(screen.gameObject, "NoEntryFound", "");
 		none.alpha = 0;
 		Collider(none.gameObject);
-		box.NoEntryFound = Quiet(none.gameObject.AddComponent<TweenAlpha>());
+		box.NoEntryFound = Tween<TweenAlpha>(none.gameObject, 0.3f);
 		box.NoEntryFound.from = 0;
 		Set(box, "SearchboxCollider", search.GetComponent<BoxCollider>());
 		Set(picker, "SearchBox", box);
@@ -91,7 +91,7 @@ public static partial class Scenes
 		foreach (PickerFilterButton.FilterType type in Enum.GetValues(typeof(PickerFilterButton.FilterType))) {
 			var tab = Button(tabs, type.ToString(), null, null, type.ToString()).gameObject.AddComponent<PickerFilterButton>();
 			tab.Type = type;
-			tab.Tween = Quiet(tab.gameObject.AddComponent<TweenColor>());
+			tab.Tween = Tween<TweenColor>(tab.gameObject, 0.3f);
 			tab.Tween.from = Dim;
 		}
 
@@ -119,7 +119,7 @@ public static partial class Scenes
 		sprite.spriteName = "Row";
 		sprite.width = 600;
 		Collider(go);
-		Quiet(go.AddComponent<TweenPosition>()).duration = 0.3f;
+		Tween<TweenPosition>(go, 0.3f);
 		go.AddComponent<UIDragScrollView>();
 		var row = go.AddComponent<TrackRowScript>();
 		row.widget = row.thisSprite = sprite;
@@ -151,15 +151,15 @@ public static partial class Scenes
 		info.HotlistObject.SetActive(false);
 		var scores = Sprite(info.gameObject, "Highscores", "Highscores");
 		info.HighscoreContainer = scores.gameObject;
-		info.HighscoreElements = Quiet(scores.gameObject.AddComponent<TweenPosition>());
-		info.ProjectionTween = Quiet(info.gameObject.AddComponent<TweenTransform>());
+		info.HighscoreElements = Tween<TweenPosition>(scores.gameObject, 0.3f);
+		info.ProjectionTween = Tween<TweenTransform>(info.gameObject, 0.3f);
 		info.Ranks = new UILabel[5];
 		info.Players = new UILabel[5];
 		info.Scores = new UILabel[5];
 		info.Backgrounds = new TweenColor[5];
 		for (int i = 0; i < 5; i++) {
 			var line = Sprite(scores.gameObject, "Row " + i, "ScoreRow");
-			info.Backgrounds[i] = Quiet(line.gameObject.AddComponent<TweenColor>());
+			info.Backgrounds[i] = Tween<TweenColor>(line.gameObject, 0.3f);
 			info.Ranks[i] = Label(line.gameObject, "Rank", "");
 			info.Players[i] = Label(line.gameObject, "Player", "");
 			info.Scores[i] = Label(line.gameObject, "Score", "");
@@ -188,7 +188,7 @@ public static partial class Scenes
 		var dots = Add<DifficultyBogyeszManager>(screen, "Dots");
 		dots.Bogyeszok = new TweenColor[3];
 		for (int d = 0; d < 3; d++) {
-			dots.Bogyeszok[d] = Quiet(Sprite(dots.gameObject, "Dot " + d, "Dot").gameObject.AddComponent<TweenColor>());
+			dots.Bogyeszok[d] = Tween<TweenColor>(Sprite(dots.gameObject, "Dot " + d, "Dot").gameObject, 0.3f);
 			dots.Bogyeszok[d].from = Dim;
 		}
 
@@ -198,13 +198,13 @@ public static partial class Scenes
 		progress.ProgressFill = Sprite(progress.IndicatorObject, "Fill", "ProgressFill");
 		progress.ProgressFill.type = UIBasicSprite.Type.Filled;
 		progress.ProgressLabel = Label(progress.IndicatorObject, "Percent", "0%");
-		progress.ProgressTween1 = Quiet(progress.IndicatorObject.AddComponent<TweenAlpha>());
+		progress.ProgressTween1 = Tween<TweenAlpha>(progress.IndicatorObject, 0.3f);
 		progress.ProgressTween1.to = 0;
-		progress.ProgressTween2 = Quiet(progress.IndicatorObject.AddComponent<TweenScale>());
+		progress.ProgressTween2 = Tween<TweenScale>(progress.IndicatorObject, 0.3f);
 		progress.ProgressTween2.to = Vector3.one * 1.2f;
 		progress.Shadow = Obj("Shadow", progress.gameObject);
 		var start = Button(screen, "Start", null, null, "Start").gameObject.AddComponent<StartGameButton>();
-		start.Tween = Quiet(start.gameObject.AddComponent<TweenColor>());
+		start.Tween = Tween<TweenColor>(start.gameObject, 0.3f);
 		start.Tween.from = Dim;
 		progress.StartButton = start;
 
@@ -218,12 +218,4 @@ public static partial class Scenes
 	}
 
 	static readonly Color Dim = new Color(0.5f, 0.5f, 0.5f, 1f);
-
-	// A tween that waits to be played, as tweens placed in a scene usually do.
-	static T Quiet<T>(T tween) where T : UITweener
-	{
-		tween.enabled = false;
-		tween.duration = 0.3f;
-		return tween;
-	}
 }

@@ -50,19 +50,15 @@ public static partial class Scenes
 	// Tweens that code plays (off until then): a fade of go's widget to 1, a small scale-up.
 	static TweenAlpha StFade(GameObject go, float from = 0f)
 	{
-		var t = go.AddComponent<TweenAlpha>();
+		var t = Tween<TweenAlpha>(go, 0.25f);
 		t.from = from;
-		t.duration = 0.25f;
-		t.enabled = false;
 		return t;
 	}
 
 	static TweenScale StScale(GameObject go)
 	{
-		var t = go.AddComponent<TweenScale>();
+		var t = Tween<TweenScale>(go, 0.1f);
 		t.to = Vector3.one * 1.1f;
-		t.duration = 0.1f;
-		t.enabled = false;
 		return t;
 	}
 
@@ -406,9 +402,7 @@ public static partial class Scenes
 	static UIWidget StContainer(GameObject parent, string name)
 	{
 		var w = Add<UIWidget>(parent, name);
-		var t = w.gameObject.AddComponent<TweenPosition>();
-		t.duration = 0.3f;
-		t.enabled = false;
+		Tween<TweenPosition>(w.gameObject, 0.3f);
 		w.gameObject.SetActive(false);
 		return w;
 	}
