@@ -104,7 +104,7 @@ public class AccountTests : HostTest
 	[Fact]
 	public void SoundControlAndLanguageChangesPersistAcrossARestart()
 	{
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Facebook);
+		Choose(SocialPlatformType.Facebook);
 		Boot();
 		OpenSettings();
 		// A drag on the music slider, then the effects switch.
@@ -149,8 +149,7 @@ public class AccountTests : HostTest
 	[Fact]
 	public void OfflineMarkOpensTheHelpWithTheServerAddress()
 	{
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Facebook);
-		P31Prefs.setBool("FirstStartup", false);
+		Choose(SocialPlatformType.Facebook, true);
 		Boot();
 		Assert.True(RunUntil(() => Opened("MainMenu Screen")), "no main menu");
 		Tap("UI Root/MainMenu Screen/Offline Mode");

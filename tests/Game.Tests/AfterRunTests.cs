@@ -11,9 +11,7 @@ public class AfterRunTests : HostTest
 	// A returning Facebook player (friends come from the platform) with the menu up and logged in.
 	void BootLoggedIn()
 	{
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Facebook);
-		P31Prefs.setBool("FirstStartup", false);
-		PlayerPrefs.Save();
+		Choose(SocialPlatformType.Facebook, true);
 		Boot();
 		Assert.True(RunUntil(() => MusiLocalUser.LocalUser.id != null && MusiLocalUser.LocalUser.UserQuest != null), "no login");
 		MainMenuUp();
@@ -21,7 +19,7 @@ public class AfterRunTests : HostTest
 
 	static void MainMenuUp()
 	{
-		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen == MenuManager.Current.StartScreen && !MenuManager.Current.InputIsBlocked), "no main menu");
+		Assert.True(RunUntil(MainMenuIsUp), "no main menu");
 	}
 
 	// A game on the server through its protocol, as another device would upload it: login by tp_id, then 10002.

@@ -5,13 +5,6 @@ using Xunit;
 
 public class CoreTests : HostTest
 {
-	// The platform a first start would have chosen, saved the way the game saves it.
-	void Choose(SocialPlatformType platform)
-	{
-		P31Prefs.setInt("_socialPlatform", (int)platform);
-		PlayerPrefs.Save();
-	}
-
 	static bool MenuSettled(MenuScreen screen)
 	{
 		return MenuManager.Current.ActiveScreen == screen && !MenuManager.Current.InputIsBlocked;

@@ -44,9 +44,7 @@ public class GameTests : HostTest
 		Directory.CreateDirectory(folder);
 		Song(Path.Combine(folder, "beats.wav"));
 		Environment.SetEnvironmentVariable("GAME_MUSIC", folder);
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Zalvora);
-		P31Prefs.setBool("FirstStartup", false);
-		PlayerPrefs.Save();
+		Choose(SocialPlatformType.Zalvora, true);
 		Boot();
 		Assert.True(RunUntil(() => MusiLocalUser.LocalUser.id != null && MenuManager.Current.ActiveScreen != null && MenuManager.Current.ActiveScreen.name == "MainMenu Screen" && !MenuManager.Current.InputIsBlocked), "no login");
 		MainMenu.Current.rota.PressButton(MainMenuButtonType.SelectSong);

@@ -22,6 +22,24 @@ public abstract class HostTest : EngineTest
 	}
 
 	/// <summary>
+	/// The platform a first start chose (and, if done, its first-start hints), saved the way the game
+	/// saves them, so the next start logs in.
+	/// </summary>
+	protected static void Choose(SocialPlatformType platform, bool firstStartupDone = false)
+	{
+		P31Prefs.setInt("_socialPlatform", (int)platform);
+		if (firstStartupDone) {
+			P31Prefs.setBool("FirstStartup", false);
+		}
+		PlayerPrefs.Save();
+	}
+
+	protected static bool MainMenuIsUp()
+	{
+		return MenuManager.Current.ActiveScreen == MenuManager.Current.StartScreen && !MenuManager.Current.InputIsBlocked;
+	}
+
+	/// <summary>
 	/// Loads the launcher and runs frames until the menu is up.
 	/// </summary>
 	protected void Boot()

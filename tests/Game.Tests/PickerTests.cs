@@ -13,9 +13,7 @@ public class PickerTests : HostTest
 	public PickerTests()
 	{
 		Environment.SetEnvironmentVariable("GAME_MUSIC", Path.Combine(AppContext.BaseDirectory, "Music"));
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Zalvora);
-		P31Prefs.setBool("FirstStartup", false);
-		PlayerPrefs.Save();
+		Choose(SocialPlatformType.Zalvora, true);
 		Boot();
 		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen != null && !MenuManager.Current.InputIsBlocked));
 		// What the ring's "Select song" button does.

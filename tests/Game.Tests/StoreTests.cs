@@ -17,11 +17,10 @@ public class StoreTests : HostTest
 		player.Coin = coin;
 		player.Xp = xp;
 		player.Owned.UnionWith(owned);
-		P31Prefs.setInt("_socialPlatform", (int)SocialPlatformType.Facebook);
-		PlayerPrefs.Save();
+		Choose(SocialPlatformType.Facebook);
 		Boot();
 		Assert.True(RunUntil(() => AssetManager.Current.ItemsLoaded && IAPRegister.Current != null && UM_InAppPurchaseManager.instance.IsInited), "no items");
-		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen == MenuManager.Current.StartScreen && !MenuManager.Current.InputIsBlocked), "no main menu");
+		Assert.True(RunUntil(MainMenuIsUp), "no main menu");
 		Assert.Same(player, Server.PlayerOfSession(MusiLocalUser.LocalUser.SessionId));
 		return player;
 	}

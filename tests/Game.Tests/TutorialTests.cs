@@ -16,10 +16,9 @@ public class TutorialTests : HostTest
 	void NewPlayer(SocialPlatformType platform = SocialPlatformType.Zalvora)
 	{
 		Environment.SetEnvironmentVariable("GAME_MUSIC", Path.Combine(AppContext.BaseDirectory, "Music"));
-		P31Prefs.setInt("_socialPlatform", (int)platform);
-		PlayerPrefs.Save();
+		Choose(platform);
 		Boot();
-		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen == MenuManager.Current.StartScreen && !MenuManager.Current.InputIsBlocked), "no main menu");
+		Assert.True(RunUntil(MainMenuIsUp), "no main menu");
 	}
 
 	public override void Dispose()
