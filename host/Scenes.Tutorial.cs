@@ -13,10 +13,13 @@ public static partial class Scenes
 		entry.AddComponent<PushRegister>();
 	}
 
-	// The main menu's hint (shown until the tutorial quest is done) with its skip button.
+	// The main menu's hint (shown until the tutorial quest is done) with its skip button; a tap on it hides it until the
+	// menu loads it again.
 	static partial void TutorialResources()
 	{
 		var hint = new GameObject("Play Hint");
+		Collider(hint);
+		hint.AddComponent<TapToClose>();
 		Sprite(hint, "Arrow", "TutorialArrow");
 		Label(hint, "Label", "Tap Select song, pick a song and fly your first run");
 		SkipButton(hint);

@@ -99,7 +99,9 @@ public static partial class Scenes
 		bench.PerTestTime = 300;
 		bench.DelayTest = 100;
 		FillComponentFields(bench);
+		// The prompt lets the menu in, and its TapToAgree takes it away (outside menu and game, that is all it does).
 		var tap = Button(ui, "TapToContinue", bench, "HandleTap", "Tap to continue");
+		Set(tap.gameObject.AddComponent<TapToAgree>(), "_gameObjectToDelete", tap.gameObject);
 		tap.gameObject.SetActive(false);
 		bench.TapToContinueObj = tap.gameObject;
 

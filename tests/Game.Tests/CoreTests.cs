@@ -88,4 +88,17 @@ public class CoreTests : HostTest
 		Assert.True(RunUntil(() => MenuSettled(MenuManager.Current.Screens.Store)), "the flagged store did not open");
 		Assert.Equal("MainMenu Screen", MenuManager.Current.PreviousScreen.name);
 	}
+
+	[Fact]
+	public void TappingTheLaunchersPromptLetsTheMenuInAndATapOnTheMenuHintHidesIt()
+	{
+		Choose(SocialPlatformType.Zalvora);
+		Engine.LoadScene(0);
+		Assert.True(RunUntil(() => Engine.FindByPath("UI Root/TapToContinue")?.activeSelf == true), "no prompt");
+		Tap("UI Root/TapToContinue");
+		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Menu && MenuManager.Current != null && MainMenuIsUp()), "no main menu");
+		const string hint = "UI Root/MainMenu Screen/Tutorial Hint/Play Hint(Clone)";
+		Tap(hint);
+		Assert.False(Engine.FindByPath(hint).activeSelf);
+	}
 }
