@@ -30,8 +30,10 @@ class MainMenu : MonoBehaviour
 		Current = null;
 	}
 
+	// Each menu load may bring an offer or the like prompt (PopupScreenManager rolls and throttles).
 	void Start()
 	{
+		PopupScreenManager.Current.CreatePopupAtMainMenu();
 		if (BGM == null) {
 			return;
 		}

@@ -53,8 +53,8 @@ class PickerScreen : MenuScreen
 	}
 
 	/// <summary>
-	/// The progress screen's parts wake as it opens; then its bar follows the analysis and the
-	/// difficulty selector centres on the last difficulty.
+	/// The progress screen's parts wake as it opens; then its bar follows the analysis, the
+	/// difficulty selector centres on the last difficulty and an offer may pop up over the music info.
 	/// </summary>
 	private IEnumerator OpenProgressScreen()
 	{
@@ -62,5 +62,6 @@ class PickerScreen : MenuScreen
 		yield return Work.Do(MenuManager.Current.ChangeScreen(screen), true);
 		screen.GetComponentInChildren<MusicProgress>().OnScreenOpen();
 		DiffSet.Current.Prepare();
+		PopupScreenManager.Current.CreatePopupAtMusicInfo();
 	}
 }

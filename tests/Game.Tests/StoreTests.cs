@@ -117,6 +117,19 @@ public class StoreTests : HostTest
 	}
 
 	[Fact]
+	public void TheMenuAsksALevelFivePlayerForALikeOnceAndTheLikeIsRewarded()
+	{
+		var player = BootAs(0, 13000);
+		PopupScreenManager.Current.LikeChance = 100;
+		movingscript.LoadScene(Scene.Menu);
+		Assert.True(RunUntil(() => Engine.FindByPath("UI Root/FBPopup") != null && !MenuManager.Current.InputIsBlocked), "no like popup");
+		Tap("UI Root/FBPopup/Like");
+		Assert.True(RunUntil(() => MusiLocalUser.LocalUser.Liked && Engine.FindByPath("UI Root/FBPopup") == null), "the like was not sent");
+		Assert.True(player.Liked && Settings.LikeScreenShown);
+		Assert.Equal(player.Crystal, MusiLocalUser.LocalUser.CrystalCount);
+	}
+
+	[Fact]
 	public void RewardedAdsBuyThreeTimesADayThenTheFourthIsRefused()
 	{
 		var player = BootAs(0, 0);
