@@ -130,8 +130,10 @@ class MenuManager : MonoBehaviour
 		}
 	}
 
+	// The difficulty a run starts on is the one the next pick's selector centres on.
 	public void StartIngame()
 	{
+		Settings.LastDifficulty = DifficultyLevel.CurrentDifficulty;
 		BlockInput(true);
 		movingscript.LoadScene(Scene.Game);
 	}

@@ -79,6 +79,26 @@ public class PickerTests : HostTest
 	}
 
 	[Fact]
+	public void TheDifficultyOfTheLastRunIsWhereTheNextPickStarts()
+	{
+		P31Prefs.setBool("TutorialQuest", true);
+		Restart();
+		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Picker));
+		Assert.True(Listed(3));
+		Pick("Middle Road");
+		Tap(Progress + "Difficulty/Difficulties");
+		Assert.True(RunUntil(() => Projection2.Current != null && Projection2.Current.CurrentProjection != null), "no preview");
+		Tap(Progress + "Start");
+		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Game), "no run");
+
+		Restart();
+		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Picker));
+		Assert.True(Listed(3));
+		Pick("Middle Road");
+		Assert.True(RunUntil(() => DifficultyLevel.CurrentDifficulty == Difficulty.Normal, 5), "the pick starts on " + DifficultyLevel.CurrentDifficulty);
+	}
+
+	[Fact]
 	public void TheSameSongGivesTheSameTrackTwice()
 	{
 		var first = Pick("Long Night");
