@@ -191,6 +191,15 @@ public class GameTests : HostTest
 	}
 
 	[Fact]
+	public void AMissedGoodCubeCountsOnceItLeavesTheView()
+	{
+		StartRun();
+		var good = MusicData.Current.Palya.Cubes.Where(c => c.Type == KockaType.Jo).ToArray();
+		Assert.True(RunUntil(() => good.Count(c => c.Lane != 1 && c.Time < Clock - 2) >= 3), "no good cube off the ship's lane went by");
+		Assert.InRange(DobozManager.Current.PointCubeIndex, good.Count(c => c.Time < Clock - 2), good.Count(c => c.Time < Clock + 0.5f));
+	}
+
+	[Fact]
 	public void TiltSteersTheShipInTiltMode()
 	{
 		StartRun();

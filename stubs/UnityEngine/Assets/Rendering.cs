@@ -14,6 +14,8 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 
 		public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
+		// In the main camera's view at the last frame's end (Engine.Visibility).
+		internal bool seen;
 
 		public Material sharedMaterial
 		{

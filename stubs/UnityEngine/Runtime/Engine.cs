@@ -150,6 +150,8 @@ namespace UnityEngine.Hosting
 			Flush();
 			Pass("LateUpdate");
 			Flush();
+			Visibility();
+			Flush();
 			Resume(true);
 			Flush();
 			var op = pendingOp;
@@ -284,6 +286,26 @@ namespace UnityEngine.Hosting
 				if (m != null && c.go.activeInHierarchy) Call(c, m, null);
 			}
 		}
+		// What a render would tell: a renderer whose position comes into or leaves the main camera's view
+		// (in front of it, between its clip planes, inside its frame) gets OnBecameVisible or OnBecameInvisible.
+		static void Visibility()
+		{
+			var cam = Camera.main;
+			for (int i = 0, n = components.Count; i < n; i++) {
+				var r = components[i] as Renderer;
+				if (r == null || r.destroyed) continue;
+				bool seen = false;
+				if (cam != null && r.isVisible) {
+					var v = cam.WorldToViewportPoint(r.transform.position);
+					seen = v.z >= cam.nearClipPlane && v.z <= cam.farClipPlane && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1;
+				}
+				if (seen != r.seen) {
+					r.seen = seen;
+					r.go.SendMessage(seen ? "OnBecameVisible" : "OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
+
 		static void SendToAll(string message, object[] args)
 		{
 			for (int i = 0, n = components.Count; i < n; i++) {
