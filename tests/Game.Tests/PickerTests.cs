@@ -16,7 +16,12 @@ public class PickerTests : HostTest
 		Choose(SocialPlatformType.Zalvora, true);
 		Boot();
 		Assert.True(RunUntil(() => MenuManager.Current.ActiveScreen != null && !MenuManager.Current.InputIsBlocked));
-		// What the ring's "Select song" button does.
+		OpenPicker();
+	}
+
+	// What the ring's "Select song" button does.
+	static void OpenPicker()
+	{
 		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Picker));
 		Assert.True(Listed(3), "the picker did not list the songs");
 	}
@@ -82,9 +87,6 @@ public class PickerTests : HostTest
 	public void TheDifficultyOfTheLastRunIsWhereTheNextPickStarts()
 	{
 		P31Prefs.setBool("TutorialQuest", true);
-		Restart();
-		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Picker));
-		Assert.True(Listed(3));
 		Pick("Middle Road");
 		Tap(Progress + "Difficulty/Difficulties");
 		Assert.True(RunUntil(() => Projection2.Current != null && Projection2.Current.CurrentProjection != null), "no preview");
@@ -92,8 +94,7 @@ public class PickerTests : HostTest
 		Assert.True(RunUntil(() => Application.loadedLevel == (int)Scene.Game), "no run");
 
 		Restart();
-		Work.Do(MenuManager.Current.ChangeScreen(MenuManager.Current.Screens.Picker));
-		Assert.True(Listed(3));
+		OpenPicker();
 		Pick("Middle Road");
 		Assert.True(RunUntil(() => DifficultyLevel.CurrentDifficulty == Difficulty.Normal, 5), "the pick starts on " + DifficultyLevel.CurrentDifficulty);
 	}
