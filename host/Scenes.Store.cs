@@ -327,6 +327,7 @@ public static partial class Scenes
 			return (TabButton)tab;
 		});
 		store.ActiveTab = store.Buttons[0];
+		Button(store.gameObject, "Back", null, null, "Back").gameObject.AddComponent<SwitchScreenButton>().FallBackToMenu = true;
 		store.ScrollView = StScrollView(store);
 		StSwipe(store.ScrollView, "Left", -1);
 		StSwipe(store.ScrollView, "Right", 1);

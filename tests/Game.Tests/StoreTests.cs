@@ -89,6 +89,15 @@ public class StoreTests : HostTest
 	}
 
 	[Fact]
+	public void TheStoresBackReturnsToTheMenu()
+	{
+		BootAs(0, 0);
+		Tab("Ship");
+		Tap("UI Root/Store Screen/Back");
+		Assert.True(RunUntil(MainMenuIsUp, 5), "the menu did not come back");
+	}
+
+	[Fact]
 	public void TheActiveAddonIsUpgradedToItsNextTier()
 	{
 		var player = BootAs(0, 3200, "addon-10");
