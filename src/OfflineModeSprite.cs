@@ -1,3 +1,4 @@
+using MeldeNor.Networking;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,22 @@ using UnityEngine;
 class OfflineModeSprite : MonoBehaviour
 {
 	public bool GoToSettings = true;
+
+	void Start()
+	{
+		NetworkController.SubsribeMethod(HandleNetworkStatusChange);
+	}
+
+	void OnDestroy()
+	{
+		NetworkController.RemoveMethod(HandleNetworkStatusChange);
+	}
+
+	// Shown only while the game is not Online.
+	void HandleNetworkStatusChange()
+	{
+		gameObject.SetActive(NetworkController.Current.Status != NetworkStatus.Online);
+	}
 
 	void OnClick()
 	{

@@ -149,6 +149,7 @@ public class AccountTests : HostTest
 	[Fact]
 	public void OfflineMarkOpensTheHelpWithTheServerAddress()
 	{
+		Server.Stop();
 		Choose(SocialPlatformType.Facebook, true);
 		Boot();
 		Assert.True(RunUntil(() => Opened("MainMenu Screen")), "no main menu");
@@ -156,5 +157,19 @@ public class AccountTests : HostTest
 		Assert.True(RunUntil(() => Opened("Settings Screen"), 5), "the settings did not open");
 		Assert.True(Engine.FindByPath(Screen + "Help Bar").activeInHierarchy);
 		Assert.EndsWith("Server: " + Server.BaseUrl.Substring(7, Server.BaseUrl.Length - 15), Text(Screen + "Help Bar/Support"));
+	}
+
+	[Fact]
+	public void OfflineMarkIsHiddenOnlineAndShownOffline()
+	{
+		const string mark = "UI Root/MainMenu Screen/Offline Mode";
+		Choose(SocialPlatformType.Facebook, true);
+		Boot();
+		Assert.True(RunUntil(() => Online() && Opened("MainMenu Screen")), "no login");
+		Assert.False(Engine.FindByPath(mark).activeSelf);
+		Server.Stop();
+		Restart();
+		Assert.True(RunUntil(() => NetworkController.Current.Status == NetworkStatus.NoInternet), "status " + NetworkController.Current.Status);
+		Assert.True(Engine.FindByPath(mark).activeSelf);
 	}
 }
