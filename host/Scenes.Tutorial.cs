@@ -53,6 +53,11 @@ public static partial class Scenes
 		probe.gameObject.AddComponent<PrintPixelCoords>().target = probe.transform;
 		tools.AddComponent<WidgetAlpha>();
 		Sprite(probe.gameObject, "Bounds", "Bounds").gameObject.AddComponent<BoundsSprite>();
+		// The test ad buttons: one per testad type, and the Chartboost tester set to show an ad on every tap.
+		foreach (var type in new[] { "CBInterstitial", "HZInterstitial", "HZVideo" }) {
+			StEnum(Button(tools, type, null, null, type).gameObject.AddComponent<testad>(), "Type", type);
+		}
+		Button(tools, "Chartboost Tester", null, null, "Chartboost").gameObject.AddComponent<ChartboostTester>().Chance = 100;
 	}
 
 	// A lesson panel: hidden by its own Start, faded in by TutorialLevel.

@@ -118,6 +118,25 @@ public class TutorialTests : HostTest
 		Assert.True(Settings.Tutorial.TutorialQuest && Settings.Tutorial.Highscore && Settings.Tutorial.MusicTitleFix);
 	}
 
+	[Fact]
+	public void EachTestAdButtonOfTheMenusDebugToolsShowsItsAd()
+	{
+		NewPlayer();
+		var stdout = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			foreach (var button in new[] { "CBInterstitial", "HZInterstitial", "HZVideo", "Chartboost Tester" }) {
+				Tap("Debug Tools/" + button);
+				Frames(10);
+			}
+		} finally {
+			Console.SetOut(stdout);
+		}
+		Assert.Equal(new[] { "Chartboost: interstitial shown at Default", "Heyzap: interstitial ad shown", "Heyzap: video ad shown", "Chartboost: interstitial shown at Default" },
+			log.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Contains(" shown")));
+	}
+
 	// The tier of the collected-cubes achievement: its handler on IngameInfo's event.
 	static string PointCubeTier()
 	{
