@@ -45,7 +45,7 @@ class EndGameCoin : MonoBehaviour {
         BoostedCoins.text = "+" + 0.ToString();
 
         // The zeros stay on screen for one frame before counting starts.
-        yield return 0;
+        yield return null;
 
         float LerpValue = 0f;
 
@@ -66,7 +66,7 @@ class EndGameCoin : MonoBehaviour {
 
             BoostedCoins.text = "+" + displayBoosted.ToString();
 
-            yield return 0;
+            yield return null;
         }
     }
 

@@ -211,7 +211,7 @@ class EndGameLevel : MonoBehaviour {
 
             progress.value = Mathf.Lerp(from, to, EndGameScreenManager.Current.AnimationCurve.Evaluate(tParam));
 
-            yield return 0;
+            yield return null;
         }
     }
 

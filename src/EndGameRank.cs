@@ -60,7 +60,7 @@ class EndGameRank : MonoBehaviour {
 
             RankNameLabel.text = rankName;
 
-            yield return 0;
+            yield return null;
         }
     }
 

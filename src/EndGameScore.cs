@@ -53,7 +53,7 @@ class EndGameScore : MonoBehaviour {
     IEnumerator SpinUpScoreAndPosition() {
 
         // One frame passes before counting starts.
-        yield return 0;
+        yield return null;
 
         float LerpValue = 0;
 
@@ -68,7 +68,7 @@ class EndGameScore : MonoBehaviour {
 
             DisplayNewData(displayScore, displayPosition);
         
-            yield return 0;
+            yield return null;
         }
 
 
