@@ -12,7 +12,8 @@ public static partial class Scenes
 	// store_pack: each item's bundle name (the catalogue's bundle_name) and the name its prefab carries.
 	static readonly string[,] StorePack = {
 		{ "Ship1", "Starter" }, { "Ship2", "Falcon" }, { "Ship3", "Comet" }, { "Addon1", "Magnet" }, { "Addon2", "Magnet II" },
-		{ "Ammo1", "Ammo pack" }, { "Booster1", "Booster" }, { "Crystal1", "Free crystals" }, { "Crystal2", "Crystal pack, no ads" }, { "Crystal3", "Big crystal pack" } };
+		{ "Ammo1", "Ammo pack" }, { "Booster1", "Booster" }, { "Crystal1", "Free crystals" }, { "Crystal2", "Crystal pack, no ads" }, { "Crystal3", "Big crystal pack" },
+		{ "Crystal4", "Donation" } };
 
 	// AssetManager's fallback when no ship is active: the first ship's game model.
 	static GameObject StDefaultShip;

@@ -115,11 +115,13 @@ namespace GameServerStandIn
 			Item("ship-2", 2, Ship, "Comet", "Ship3", 1500, ByCoin, 0, 2);
 			Item("addon-10", 10, Addon, "Magnet", "Addon1", 400, ByCoin, 1, 3);
 			Item("addon-11", 11, Addon, "Magnet II", "Addon2", 15, ByCrystal, 2, 5).PrevItem = 10;
-			Item("ammo-20", 20, Ammo, "Ammo pack", "Ammo1", 100, ByCoin, 1, 50);
+			Item("ammo-20", 20, Ammo, "Ammo pack", "Ammo1", 100, ByCoin, 1, 50).CanBuyWithAd = true;
 			Item("booster-21", 21, Booster, "Booster", "Booster1", 5, ByCrystal, 1, 1).CanBuyWithAd = true;
 			Item("crystal-30", 30, Crystals, "Free crystals", "Crystal1", 0, ByAd, 0, 5).CanBuyWithAd = true;
 			Item("crystal-63", 63, Crystals, "Crystal pack, no ads", "Crystal2", 0, RealMoney, 0, 100);
 			Item("crystal-64", 64, Crystals, "Big crystal pack", "Crystal3", 0, RealMoney, 0, 250);
+			// The donation that the level-up popup offers: its param is CrystalType.Basic, so it gives no crystals.
+			Item("crystal-65", 65, Crystals, "Donation", "Crystal4", 0, RealMoney, 0, 0);
 		}
 
 		CatalogueItem Item(string serverId, int intId, int category, string name, string bundle, int price, int currency, int unlock, double param)
@@ -382,7 +384,8 @@ namespace GameServerStandIn
 				{ "firstGameEasy", First(t, 0) }, { "firstGameNormal", First(t, 1) }, { "firstGameHard", First(t, 2) } };
 		}
 
-		// 10002: stores the game; xp = score/10, coin = score/100; levels gained give 100 coins and 5 crystals each
+		// 10002: stores the game; xp = score, coin = score/100, both x2.5 (rounded up) when a booster is used up;
+		// levels gained give 100 coins and 5 crystals each
 		// (for LevelUp); a finished quest gives 10 crystals and the next quest starts.
 		Dictionary<string, object> Upload(JsonElement m, PlayerState p)
 		{
@@ -410,7 +413,12 @@ namespace GameServerStandIn
 			if (!t.FirstGame.ContainsKey(difficulty)) {
 				t.FirstGame[difficulty] = maxScore;
 			}
-			int xp = Math.Max(0, score / 10), coin = Math.Max(0, score / 100);
+			int xp = Math.Max(0, score), coin = Math.Max(0, score / 100);
+			if (p.Booster > 0) {
+				p.Booster--;
+				xp = (int)Math.Ceiling(xp * 2.5);
+				coin = (int)Math.Ceiling(coin * 2.5);
+			}
 			var rewards = new List<object>();
 			int levels = LevelForXp(p.Xp + xp) - LevelForXp(p.Xp);
 			int rewardCoin = 0, rewardCrystal = 0;
@@ -432,9 +440,6 @@ namespace GameServerStandIn
 			p.Crystal += rewardCrystal;
 			// The client lowers its own counts the same way after an upload.
 			p.Ammo = Math.Max(0, p.Ammo - Int(m, "ammo_used", 0));
-			if (p.Booster > 0) {
-				p.Booster--;
-			}
 			return Ok("rewards", rewards, "pos", Place(game), "xp", xp, "coin", coin, "track_id", t.Id, "score", score,
 				"old_pos", oldPlace, "old_score", oldScore, "game_id", game.Id);
 		}

@@ -94,11 +94,21 @@ public class AfterRunTests : HostTest
 		Assert.Equal(0, HighscoresScreen.Current.PlayedList.CurrentList.Count);
 		Tap("UI Root/Highscores Screen/Back");
 		StartRun();
+		// A run at 40% of its most (counted per cube, as the tutorial does; the short song's estimate is below zero):
+		// rating 4, 104 points, and with the booster a new player has, 260 xp (no level yet) and 3 coins.
+		IngameInfo.Current.ResetMaxPoint();
+		ScoreManager.Current.AddPoints(IngameInfo.Current.MaxPoint * 4 / 10);
 		var end = EndRun();
 		Assert.Equal(1, player.QuestIndex);
 		Assert.Equal(crystals + GameServerStandIn.GameServer.QuestReward, user.CrystalCount);
 		Assert.Equal(new[] { player.Coin, player.Crystal, player.Xp }, new[] { user.CoinCount, user.CrystalCount, user.XP });
-		Assert.Equal("1", end.EndScoreManager.CurrentPositionLabel.text);
+		Assert.Equal("1", end.EndScoreManager.HighScorePositionLabel.text);
+		Assert.Equal(new[] { 1, 260, 1003 }, new[] { player.Booster, player.Xp, player.Coin });
+		// The count-ups ran to their ends: the rating's rank, the coins without the booster and its extra, the level bar at the new xp.
+		Assert.Equal(Localization.Get("*Rank*").ToUpper() + " 4", end.Rank.RankLabel.text);
+		Assert.Equal(Localization.Get("*Platinum*"), end.Rank.RankNameLabel.text);
+		Assert.Equal(new[] { "1", "+1" }, new[] { end.Coin.GainedCoins.text, end.Coin.BoostedCoins.text });
+		Assert.Equal(260f / 1050, end.Level.LevelProgress.value);
 		Assert.True(RunUntil(() => user.UserQuest.Objective == Quest.ObjectiveType.NormalMode), "the next quest did not come");
 
 		// The reward screen counts the crystals up; the end screen's toplist button leads to the played tracks.

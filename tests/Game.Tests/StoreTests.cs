@@ -70,7 +70,7 @@ public class StoreTests : HostTest
 		var player = BootAs(2000, 3200);
 		Assert.Equal(new[] { "Magnet" }, Tab("Addon"));
 		Assert.Equal(new[] { "Booster", "Ammo pack" }, Tab("Consumables"));
-		Assert.Equal(3, Tab("Crystal").Length);
+		Assert.Equal(4, Tab("Crystal").Length);
 		Assert.Equal(new[] { "Starter", "Falcon", "Comet" }, Tab("Ship"));
 
 		Centre("Falcon");
