@@ -49,6 +49,8 @@ public static class Program
 		}
 		Engine.Quit();
 		Console.Out.Flush();
+		// The Unity player ends its process on quit, with the threads that the game and the stand-ins started.
+		Environment.Exit(0);
 		return 0;
 	}
 

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using MeldeNor.Networking;
 using UnityEngine;
 using UnityEngine.Hosting;
@@ -100,5 +102,28 @@ public class CoreTests : HostTest
 		const string hint = "UI Root/MainMenu Screen/Tutorial Hint/Play Hint(Clone)";
 		Tap(hint);
 		Assert.False(Engine.FindByPath(hint).activeSelf);
+	}
+
+	[Fact]
+	public void QuitDuringARunEndsTheHostsProcess()
+	{
+		// The host as a console program: a returning guest starts the bundled song and quits four seconds into the run.
+		Choose(SocialPlatformType.Zalvora, true);
+		var start = new ProcessStartInfo("dotnet", "Host.dll") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true };
+		start.Environment["GAME_DATA"] = DataPath;
+		start.Environment["GAME_SERVER"] = Server.BaseUrl;
+		using (var host = Process.Start(start)) {
+			host.StandardInput.Write("wait 5\ndrag 640 360 100 0\nwait 1\ndrag 640 360 100 0\nwait 1\ntap UI Root/MainMenu Screen/Ring/SelectSong\nwait 2\n"
+				+ "tap UI Root/Picker Screen/Tabs/Bundled\nwait 1\ntap UI Root/Picker Screen/Scroll View/Grid/0\nwait 5\ntap UI Root/MusicProgress Screen/Start\nwait 4\nquit\n");
+			host.StandardInput.Flush();
+			var output = host.StandardOutput.ReadToEndAsync();
+			bool ended = host.WaitForExit(30000);
+			if (!ended) {
+				host.Kill(true);
+			}
+			Assert.DoesNotContain("error:", output.Result);
+			Assert.True(ended, "the host did not end");
+			Assert.Equal(0, host.ExitCode);
+		}
 	}
 }
