@@ -129,6 +129,14 @@ public static class SceneKit
 		return label;
 	}
 
+	// A label showing the localized text of key.
+	public static UILabel Text(GameObject parent, string name, string key)
+	{
+		var label = Label(parent, name, key);
+		label.gameObject.AddComponent<UILocalize>().key = key;
+		return label;
+	}
+
 	public static UISprite Sprite(GameObject parent, string name, string spriteName)
 	{
 		var sprite = Add<UISprite>(parent, name);

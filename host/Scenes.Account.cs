@@ -35,7 +35,7 @@ public static partial class Scenes
 		var slide = popup.AddComponent<TweenPosition>();
 		slide.from = new Vector3(0, -400, 0);
 		slide.duration = 0.3f;
-		AcText(popup, "Text", "").fontSize = 20;
+		Text(popup, "Text", "").fontSize = 20;
 		Sprite(popup, "GradFill", "GradFill");
 		Resource("PopUp", popup);
 	}
@@ -50,30 +50,30 @@ public static partial class Scenes
 		fb.Parent = zal.Parent = parent;
 
 		var choose = Obj("Choose", go);
-		AcText(choose, "Title", "*ChooseAccount*");
-		AcText(Button(choose, "Facebook", fb, "AskForNamePermission").gameObject, "Label", "Facebook");
-		AcText(Button(choose, "Zalvora", zal, "GetUsername").gameObject, "Label", "Zalvora");
+		Text(choose, "Title", "*ChooseAccount*");
+		Text(Button(choose, "Facebook", fb, "AskForNamePermission").gameObject, "Label", "Facebook");
+		Text(Button(choose, "Zalvora", zal, "GetUsername").gameObject, "Label", "Zalvora");
 		// SelectPlatformButton takes the platform at once: Game Center (hidden on this platform) and a guest Zalvora account.
 		foreach (var p in new[] { SocialPlatformType.GameCenter, SocialPlatformType.Zalvora }) {
 			var b = Button(choose, p == SocialPlatformType.Zalvora ? "Guest" : p.ToString(), null, null).gameObject;
-			AcText(b, "Label", p == SocialPlatformType.Zalvora ? "*Guest*" : "Game Center");
+			Text(b, "Label", p == SocialPlatformType.Zalvora ? "*Guest*" : "Game Center");
 			b.AddComponent<SelectPlatformButton>().PlatformId = (int)p;
 		}
 		parent.DefaultScreen = choose;
 
 		fb.AskPermission = Obj("Facebook Name", go);
-		AcText(fb.AskPermission, "Question", "*UseFacebookName*");
-		AcText(Button(fb.AskPermission, "Yes", fb, "AllowUsername").gameObject, "Label", "*Yes*");
-		AcText(Button(fb.AskPermission, "No", fb, "GetUsername").gameObject, "Label", "*No*");
+		Text(fb.AskPermission, "Question", "*UseFacebookName*");
+		Text(Button(fb.AskPermission, "Yes", fb, "AllowUsername").gameObject, "Label", "*Yes*");
+		Text(Button(fb.AskPermission, "No", fb, "GetUsername").gameObject, "Label", "*No*");
 		fb.UserNameInput = Obj("Facebook Nickname", go);
-		AcText(fb.UserNameInput, "Hint", "*TypeNickNameHere*");
+		Text(fb.UserNameInput, "Hint", "*TypeNickNameHere*");
 		fb.Name = AcField(fb.UserNameInput, fb, "UsernameTyped", null);
 		zal.UserNameInput = Obj("Zalvora Nickname", go);
 		zal.Name = AcField(zal.UserNameInput, zal, "UsernameTyped", "*TypeNickNameHere*");
 		fb.TypeEmail = Obj("Type Email", go);
 		fb.Email = Label(fb.TypeEmail, "Email", "");
 		fb.WaitForConnectionScreen = Obj("Wait", go);
-		AcText(fb.WaitForConnectionScreen, "Label", "*Connecting*");
+		Text(fb.WaitForConnectionScreen, "Label", "*Connecting*");
 		Button(fb.WaitForConnectionScreen, "Continue", fb, "LoginSuccessful");
 		parent.BackButton = Button(go, "Back", parent, "BackButtonClick").gameObject;
 		foreach (var hidden in new[] { fb.AskPermission, fb.UserNameInput, zal.UserNameInput, fb.TypeEmail, fb.WaitForConnectionScreen, parent.BackButton }) {
@@ -90,9 +90,9 @@ public static partial class Scenes
 		var fade = Tween<TweenAlpha>(go, 0.3f);
 		fade.from = 0;
 		screen.Tweens = new UITweener[] { fade };
-		AcText(go, "Title", "*Settings*");
+		Text(go, "Title", "*Settings*");
 		var back = Button(go, "Back", null, null).gameObject;
-		AcText(back, "Label", "*Back*");
+		Text(back, "Label", "*Back*");
 		back.AddComponent<PreviousScreenButton>();
 		screen.HighlightSpring = Add<SpringPosition>(go, "Highlight");
 		screen.HighlightSpring.enabled = false;
@@ -115,14 +115,14 @@ public static partial class Scenes
 		var control = AcTab<ControlBarScript>(tabs, go, screen, "Controls");
 		var c = control.gameObject;
 		var tap = Button(c, "Tap", control, "TapButton");
-		AcText(tap.gameObject, "Label", "*Tap*");
+		Text(tap.gameObject, "Label", "*Tap*");
 		var tilt = Button(c, "Tilt", control, "TiltButton");
-		AcText(tilt.gameObject, "Label", "*Tilt*");
+		Text(tilt.gameObject, "Label", "*Tilt*");
 		Set(control, "LeftSelector", Sprite(c, "Left Selector", "Selector"));
 		Set(control, "RightSelector", Sprite(c, "Right Selector", "Selector"));
 		Set(control, "SelectorBase", Sprite(c, "Selector Base", "SelectorBase"));
-		Set(control, "TapWidget", AcText(c, "Tap Hint", "*TapHint*"));
-		Set(control, "TiltWidget", AcText(c, "Tilt Hint", "*TiltHint*"));
+		Set(control, "TapWidget", Text(c, "Tap Hint", "*TapHint*"));
+		Set(control, "TiltWidget", Text(c, "Tilt Hint", "*TiltHint*"));
 		Set(control, "TapColorTween", AcColorTween(tap.gameObject));
 		Set(control, "TiltColorTween", AcColorTween(tilt.gameObject));
 		var sens = AcSlider(c, "Sensitivity", null, null);
@@ -167,7 +167,7 @@ public static partial class Scenes
 	static T AcTab<T>(GameObject tabs, GameObject screen, SettingsScreen owner, string name) where T : BarScript
 	{
 		var button = Button(tabs, name, null, null);
-		AcText(button.gameObject, "Label", "*" + name + "*");
+		Text(button.gameObject, "Label", "*" + name + "*");
 		var tab = button.gameObject.AddComponent<TabButton>();
 		tab.Owner = owner;
 		tab.ColorTween = AcColorTween(button.gameObject);
@@ -196,13 +196,13 @@ public static partial class Scenes
 		var topics = new[] { "Controls", "Offline", "Account" };
 		var labels = new UILabel[topics.Length];
 		for (int i = 0; i < topics.Length; i++) {
-			labels[i] = AcText(table.gameObject, "Entry " + (i + 1), "*Help" + topics[i] + "*");
+			labels[i] = Text(table.gameObject, "Entry " + (i + 1), "*Help" + topics[i] + "*");
 			var resizer = labels[i].gameObject.AddComponent<HelpTextResizer>();
 			Set(resizer, "helpLabel", labels[i]);
 			resizer.MinHeight = 120;
 			int n = i + 1;
 			var topic = Button(h, "Topic " + n, null, null);
-			AcText(topic.gameObject, "Label", "*Help" + topics[i] + "Title*");
+			Text(topic.gameObject, "Label", "*Help" + topics[i] + "Title*");
 			EventDelegate.Add(topic.onClick, () => help.ShowNthElement(n));
 		}
 		Set(help, "_scrollView", view.GetComponent<UIScrollView>());
@@ -212,9 +212,9 @@ public static partial class Scenes
 
 		var text = Obj("Help Text", h).AddComponent<HelpTextContainerBinding>();
 		text.BindedPanel = Tween<TweenPosition>(text.gameObject, 0.3f);
-		text.label = AcText(text.gameObject, "Text", "");
+		text.label = Text(text.gameObject, "Text", "");
 		text.text = text.label.GetComponent<UILocalize>();
-		text.title = AcText(text.gameObject, "Title", "").GetComponent<UILocalize>();
+		text.title = Text(text.gameObject, "Title", "").GetComponent<UILocalize>();
 
 		var info = Obj("Info", h);
 		foreach (SugoItem item in Enum.GetValues(typeof(SugoItem))) {
@@ -231,15 +231,15 @@ public static partial class Scenes
 	{
 		var a = bar.gameObject;
 		Set(bar, "Owner", owner);
-		AcText(Button(a, "Facebook", bar, "FacebookButton").gameObject, "Label", "Facebook");
+		Text(Button(a, "Facebook", bar, "FacebookButton").gameObject, "Label", "Facebook");
 		Set(bar, "GameCenterTab", Button(a, "GameCenter", bar, "GameCenterButton", "Game Center").gameObject);
-		AcText(Button(a, "Zalvora", bar, "ZalvoraButton").gameObject, "Label", "Zalvora");
+		Text(Button(a, "Zalvora", bar, "ZalvoraButton").gameObject, "Label", "Zalvora");
 		foreach (var s in new[] { "LeftSelector", "MiddleSelector", "RightSelector", "SelectorBaseSides", "SelectorBaseMiddle" }) {
 			Set(bar, s, Sprite(a, s, s.StartsWith("SelectorBase") ? "SelectorBase" : "Selector"));
 		}
 		var fb = Add<UIWidget>(a, "Facebook Widget");
 		Set(bar, "FacebookWidget", fb);
-		AcText(fb.gameObject, "Use Name", "*UseFacebookName*");
+		Text(fb.gameObject, "Use Name", "*UseFacebookName*");
 		Set(bar, "EnableNameToggle", AcToggle(fb.gameObject, "Use Facebook Name"));
 		var nick = Obj("Facebook Nickname", fb.gameObject);
 		Set(bar, "FacebookNickNameGameObject", nick);
@@ -250,9 +250,9 @@ public static partial class Scenes
 		Set(bar, "ZalvoraNickNameLabel", AcField(zal.gameObject, bar, "ZalvoraNickNameOkButton", null));
 
 		var popup = Obj("Nickname Popup", a);
-		AcText(popup, "Message", "*NickNameMissing*");
-		AcText(Button(popup, "Skip", bar, "SkipNickNameButton").gameObject, "Label", "*Skip*");
-		AcText(Button(popup, "Add", bar, "AddNickNameButton").gameObject, "Label", "*AddNickName*");
+		Text(popup, "Message", "*NickNameMissing*");
+		Text(Button(popup, "Skip", bar, "SkipNickNameButton").gameObject, "Label", "*Skip*");
+		Text(Button(popup, "Add", bar, "AddNickNameButton").gameObject, "Label", "*AddNickName*");
 		popup.SetActive(false);
 		Set(bar, "PopupGameObject", popup);
 		// In front of the screen's back button while the nickname is missing.
@@ -266,13 +266,13 @@ public static partial class Scenes
 	static UILabel AcField(GameObject parent, MonoBehaviour target, string method, string prompt)
 	{
 		var go = Obj("Nickname", parent);
-		var label = prompt != null ? AcText(go, "Label", prompt) : Label(go, "Label", "");
+		var label = prompt != null ? Text(go, "Label", prompt) : Label(go, "Label", "");
 		var input = go.AddComponent<UIInput>();
 		input.label = label;
 		input.characterLimit = 16;
 		Collider(go);
 		EventDelegate.Add(input.onSubmit, new EventDelegate(target, method));
-		AcText(Button(parent, "OK", target, method).gameObject, "Label", "OK");
+		Text(Button(parent, "OK", target, method).gameObject, "Label", "OK");
 		return label;
 	}
 
@@ -280,7 +280,7 @@ public static partial class Scenes
 	static UISlider AcSlider(GameObject parent, string name, MonoBehaviour target, string method)
 	{
 		var go = Obj(name, parent);
-		AcText(go, "Label", "*" + name + "*");
+		Text(go, "Label", "*" + name + "*");
 		var skin = go.AddComponent<SliderSkin>();
 		skin.LeftSide = Sprite(go, "Left", "SliderLeft");
 		skin.Middle = Sprite(go, "Middle", "SliderMiddle").gameObject;
@@ -309,14 +309,6 @@ public static partial class Scenes
 		var area = Obj(name + " Area", parent, typeof(BoxCollider));
 		Set(area.AddComponent<SliderToggleColliderExtender>(), "Thumb", thumb);
 		return thumb;
-	}
-
-	// A label showing the localized text of key.
-	static UILabel AcText(GameObject parent, string name, string key)
-	{
-		var label = Label(parent, name, key);
-		label.gameObject.AddComponent<UILocalize>().key = key;
-		return label;
 	}
 
 

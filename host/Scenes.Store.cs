@@ -9,11 +9,19 @@ using static SceneKit;
 
 public static partial class Scenes
 {
-	// store_pack: each item's bundle name (the catalogue's bundle_name) and the name its prefab carries.
+	// store_pack: each item's bundle name (the catalogue's bundle_name), the name its prefab carries and its description.
 	static readonly string[,] StorePack = {
-		{ "Ship1", "Starter" }, { "Ship2", "Falcon" }, { "Ship3", "Comet" }, { "Addon1", "Magnet" }, { "Addon2", "Magnet II" },
-		{ "Ammo1", "Ammo pack" }, { "Booster1", "Booster" }, { "Crystal1", "Free crystals" }, { "Crystal2", "Crystal pack, no ads" }, { "Crystal3", "Big crystal pack" },
-		{ "Crystal4", "Donation" } };
+		{ "Ship1", "Starter", "The ship every pilot starts with." },
+		{ "Ship2", "Falcon", "A sleeker ship that brings 25 ammo with it." },
+		{ "Ship3", "Comet", "The finest ship of the fleet." },
+		{ "Addon1", "Magnet", "Shoots the bad cube ahead in your lane." },
+		{ "Addon2", "Magnet II", "A boost of speed whenever you press the trigger." },
+		{ "Ammo1", "Ammo pack", "Ammo for your addons." },
+		{ "Booster1", "Booster", "Two and a half times the coins and xp of your next run." },
+		{ "Crystal1", "Free crystals", "Crystals for watching an ad." },
+		{ "Crystal2", "Crystal pack, no ads", "A pack of crystals, and no more ads." },
+		{ "Crystal3", "Big crystal pack", "A big pack of crystals." },
+		{ "Crystal4", "Donation", "Support the game, and play without ads." } };
 
 	// AssetManager's fallback when no ship is active: the first ship's game model.
 	static GameObject StDefaultShip;
@@ -22,13 +30,13 @@ public static partial class Scenes
 	{
 		StDefaultShip = null;
 		for (int i = 0; i < StorePack.GetLength(0); i++) {
-			StItemPrefabs(StorePack[i, 0], StorePack[i, 1]);
+			StItemPrefabs(StorePack[i, 0], StorePack[i, 1], StorePack[i, 2]);
 		}
 		Resource("Prefabs/Shared/SingleItemPopupScreen", StSingleItemPopup());
 		Resource("Prefabs/Ingame/DonatePopupScreen", StDonatePopup());
 		var fb = StWindow("FacebookPopup").AddComponent<PopupFacebookLike>();
 		fb.Fader = StFade(fb.gameObject);
-		Label(fb.gameObject, "Title", "*LikeUs*");
+		Text(fb.gameObject, "Title", "*LikeUs*");
 		Button(fb.gameObject, "Like", fb, "LikeButtonClicked", "Like");
 		Button(fb.gameObject, "Close", fb, "CloseButtonClicked", "Close");
 		Resource("Prefabs/Menu/FacebookPopup/FacebookPopup", fb.gameObject);
@@ -80,7 +88,7 @@ public static partial class Scenes
 
 	// <bundle>StorePrefab.prefab: the Item subclass the bundle name tells, its texts and a turning model;
 	// ships and addons also get <bundle>GamePrefab.prefab, the model the game scene flies.
-	static void StItemPrefabs(string bundle, string name)
+	static void StItemPrefabs(string bundle, string name, string description)
 	{
 		var root = StRoot(bundle + "StorePrefab");
 		var model = StModel(root, "Model");
@@ -107,8 +115,8 @@ public static partial class Scenes
 		}
 		Set(item, "Names", new[] { name });
 		Label(root, "Name", name);
-		Set(item, "ShortDescriptions", new[] { "*" + bundle + "Short*" });
-		Set(item, "LongDescriptions", new[] { "*" + bundle + "Long*" });
+		Set(item, "ShortDescriptions", new[] { description });
+		Set(item, "LongDescriptions", new[] { description });
 		item.RecieverScripts = new Behaviour[] { rotate };
 		if (!(item is ShipAsset)) {
 			// The pack size (ammo, boosters, crystals) or an addon's ammo bonus under the model.
@@ -234,7 +242,7 @@ public static partial class Scenes
 		s.ItemContainer = Obj("Item", s.ModelContainer);
 		s.Piedestal = Sprite(s.ModelContainer, "Piedestal", "Piedestal").gameObject;
 		s.FeedbackContainer = Obj("Feedback", root);
-		s.FeedbackWindow = StHidden(Label(s.FeedbackContainer, "Thanks", "*PurchaseCompleteTitle*").gameObject);
+		s.FeedbackWindow = StHidden(Text(s.FeedbackContainer, "Thanks", "*PurchaseCompleteTitle*").gameObject);
 		Button(s.FeedbackWindow, "Ok", s, "CloseButtonClicked", "Ok");
 		s.ItemNameLabel = Label(root, "Name", "");
 		s.ItemDescriptionLabel = Label(root, "Description", "");
@@ -242,13 +250,13 @@ public static partial class Scenes
 		s.SaleTween = StFade(Sprite(root, "Sale", "SaleBadge").gameObject);
 		s.SaleTween.GetComponent<UIWidget>().alpha = 0f;
 		s.SaleLabel = Label(s.SaleTween.gameObject, "Percent", "");
-		s.UnlockedLabel = StHidden(Label(root, "Unlocked", "*Unlocked*").gameObject);
+		s.UnlockedLabel = StHidden(Text(root, "Unlocked", "*Unlocked*").gameObject);
 		s.LoadingCircle = StHidden(Sprite(root, "LoadingCircle", "Loading").gameObject);
 		s.Timer = StHidden(Obj("Timer", root)).AddComponent<CountDownTimer>();
 		s.Timer.TimerLabel = Label(s.Timer.gameObject, "Time", "");
 		var buy = StHidden(Obj("Buy", root));
 		buy.AddComponent<UITexture>();
-		Label(buy, "Label", "*Buy*");
+		Text(buy, "Label", "*Buy*");
 		Collider(buy);
 		EventDelegate.Add(buy.AddComponent<UIButton>().onClick, new EventDelegate(s, "BuyButtonClicked"));
 		s.BuyButton = buy;
@@ -261,8 +269,10 @@ public static partial class Scenes
 		s.UserCrystalLabel = Label(s.UserMoney, "Crystals", "");
 		s.UserCoinLabel.gameObject.SetActive(false);
 		s.UserCrystalLabel.gameObject.SetActive(false);
-		s.VideoAdButton = StHidden(Button(root, "Watch Ad", s, "VideoAdButtonClicked", "*WatchAd*").gameObject);
-		s.GotoStoreButton = StHidden(Button(root, "Go To Store", s, "GotoStoreButtonClicked", "*GoToStore*").gameObject);
+		s.VideoAdButton = StHidden(Button(root, "Watch Ad", s, "VideoAdButtonClicked").gameObject);
+		Text(s.VideoAdButton, "Label", "*WatchAd*");
+		s.GotoStoreButton = StHidden(Button(root, "Go To Store", s, "GotoStoreButtonClicked").gameObject);
+		Text(s.GotoStoreButton, "Label", "*GoToStore*");
 		s.CloseButton = Button(root, "Close", s, "CloseButtonClicked", "Close").gameObject;
 		s.CrystalWithItemBuyButton = StHidden(Obj("CrystalWithItem", root));
 		s.IAPButton = StHidden(Obj("IAP", root));
@@ -270,7 +280,7 @@ public static partial class Scenes
 		var error = StHidden(Obj("Error", root)).AddComponent<ErrorFeedbackPopup>();
 		error.inputBlocker = Obj("Blocker", error.gameObject);
 		error.Tween = StFade(Sprite(error.gameObject, "Window", "PopupWindow").gameObject);
-		Label(error.Tween.gameObject, "Message", "*PopupErrorDescription*");
+		Text(error.Tween.gameObject, "Message", "*PopupErrorDescription*");
 		Button(error.Tween.gameObject, "Close", error, "CloseButtonClick", "Close");
 		s.ErrorPopup = error.gameObject;
 		return root;
@@ -286,11 +296,12 @@ public static partial class Scenes
 		d.InputBlocker = Add<BoxCollider>(root, "Blocker");
 		d.DonateWidgets = Obj("Donate", root);
 		d.Price = Label(d.DonateWidgets, "Price", "");
-		d.DescriptionTween = StScale(Label(d.DonateWidgets, "Description", "*DonateDescription*").gameObject);
-		d.DonateTween = StScale(Button(d.DonateWidgets, "Donate", d, "DonateButtonClicked", "*Donate*").gameObject);
-		d.AdFreeLabel = StHidden(Label(d.DonateWidgets, "AdFree", "*AdFree*").gameObject);
+		d.DescriptionTween = StScale(Text(d.DonateWidgets, "Description", "*DonateDescription*").gameObject);
+		d.DonateTween = StScale(Button(d.DonateWidgets, "Donate", d, "DonateButtonClicked").gameObject);
+		Text(d.DonateTween.gameObject, "Label", "*Donate*");
+		d.AdFreeLabel = StHidden(Text(d.DonateWidgets, "AdFree", "*AdFree*").gameObject);
 		Button(d.DonateWidgets, "Close", d, "CloseButtonClicked", "Close");
-		d.ThankYouWidgets = StHidden(Label(root, "Thanks", "*ThankYou*").gameObject);
+		d.ThankYouWidgets = StHidden(Text(root, "Thanks", "*ThankYou*").gameObject);
 		return root;
 	}
 
@@ -337,10 +348,13 @@ public static partial class Scenes
 		store.gameObject.SetActive(false);
 
 		var corner = ui.transform.Find("MainMenu Screen") != null ? ui.transform.Find("MainMenu Screen").gameObject : ui;
-		var adFree = Button(corner, "Ad Free", null, null, "*NoAds*").gameObject;
+		var adFree = Button(corner, "Ad Free", null, null).gameObject;
+		Text(adFree, "Label", "*NoAds*");
 		adFree.AddComponent<AdFreeButton>();
 		Add<UITexture>(adFree, "NoAd").gameObject.AddComponent<NoAdLabel>();
-		Button(corner, "Watch Ad", null, null, "*FreeCrystals*").gameObject.AddComponent<WatchRewardedAdButton>();
+		var watchAd = Button(corner, "Watch Ad", null, null).gameObject;
+		Text(watchAd, "Label", "*FreeCrystals*");
+		watchAd.AddComponent<WatchRewardedAdButton>();
 	}
 
 	// The items in a row: the grid under a clipped view, centred by UICenterOnChild; labels and buttons for the centred item.
@@ -378,7 +392,7 @@ public static partial class Scenes
 		m.Prefab = entry;
 		m.NoItemsNoticePrefab = StRoot("NoItems");
 		m.NoItemsNoticePrefab.AddComponent<UIWidget>();
-		Label(m.NoItemsNoticePrefab, "Text", "*StoreNoItems*");
+		Text(m.NoItemsNoticePrefab, "Text", "*StoreNoItems*");
 
 		m.MiddleLabel = Label(go, "Name", "");
 		m.LeftLabel = Label(go, "Description", "");

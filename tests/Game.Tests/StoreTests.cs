@@ -118,7 +118,7 @@ public class StoreTests : HostTest
 		Centre("Comet");
 		Tap(Row + "Buy");
 		Assert.True(RunUntil(() => Engine.FindByPath("UI Root/Popup/Window/Title") != null), "no popup");
-		Assert.Equal("NotEnoughCoins", Engine.FindByPath("UI Root/Popup/Window/Title").GetComponent<UILabel>().text);
+		Assert.Equal(Localization.Get("NotEnoughCoins"), Engine.FindByPath("UI Root/Popup/Window/Title").GetComponent<UILabel>().text);
 		Assert.Equal(PurchaseResult.NotEnoughtMoney, Buy(2));
 		Assert.Equal(1000, player.Coin);
 		Assert.DoesNotContain("ship-2", player.Owned);
