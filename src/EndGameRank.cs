@@ -48,8 +48,9 @@ class EndGameRank : MonoBehaviour {
             RankIndicator.fillAmount = fill;
 
             // The medal index for the current fill is zero-based. Adding 1 gives the rank shown
-            // and the texture suffix, so rank 3 loads ".../R3".
-            var currRank = ProgressionData.GetMedalForScorePercentage(fill) + 1;
+            // and the texture suffix, so rank 3 loads ".../R3". The fill is rating / 9, which the
+            // medal thresholds put one rank too high below rating 4, so the rank stops at the rating.
+            var currRank = Mathf.Min(ProgressionData.GetMedalForScorePercentage(fill) + 1, IngameInfo.Current.Rating.First);
             
             RankTexture.mainTexture = Resources.Load<Texture>(URL + currRank.ToString());
 

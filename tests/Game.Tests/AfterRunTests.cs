@@ -133,6 +133,9 @@ public class AfterRunTests : HostTest
 		Assert.True(RunUntil(() => !Everyplay.IsRecording()), "the finished end screen did not stop the recording");
 		Assert.Equal(IngameInfo.Current.Point.ToString(), end.EndScoreManager.OfflineScoreLabel.text);
 		Assert.Equal(IngameInfo.Current.MaxPoint.ToString(), end.EndScoreManager.OfflineMaxScoreLabel.text);
+		// No points: the rank's count-up ends on rating 1, as the HUD's medal.
+		Assert.True(RunUntil(() => end.Rank.RankIndicator.fillAmount == 1f / 9), "the rank did not count up");
+		Assert.Equal(Localization.Get("*Rank*").ToUpper() + " 1", end.Rank.RankLabel.text);
 		Assert.Equal(new[] { coins, xp }, new[] { user.CoinCount, user.XP });
 		Assert.False(end.ToplistButton.GetComponent<BoxCollider>().enabled);
 	}
