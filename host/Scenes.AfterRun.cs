@@ -314,7 +314,7 @@ public static partial class Scenes
 	{
 		var go = Sprite(parent, key, key).gameObject;
 		Collider(go);
-		Label(go, "Label", key).gameObject.AddComponent<UILocalize>().key = key;
+		Text(go, "Label", key);
 		return go.AddComponent<T>();
 	}
 }

@@ -221,8 +221,7 @@ public static partial class Scenes
 		p.Title = Label(p.PopupWindow, "Title", "");
 		p.Message = Label(p.PopupWindow, "Message", "");
 		p.Buttons = Array.ConvertAll(keys, key => {
-			var label = Label(p.PopupWindow, key, key);
-			label.gameObject.AddComponent<UILocalize>().key = key;
+			var label = Text(p.PopupWindow, key, key);
 			Collider(label.gameObject);
 			return label.gameObject.AddComponent<PopupButton>();
 		});
