@@ -80,7 +80,7 @@ internal class AdProviderAerServ : AdProvider
 		{
 			case AdType.Interstitial:       
                 loaded_plc = INTERSTITIAL_PLC; 
-                AerServ.SDK.LoadInterstitial(VIDEO_PLC, aerServEventCallBack, null);
+                AerServ.SDK.LoadInterstitial(INTERSTITIAL_PLC, aerServEventCallBack, null);
 				break;
 
 			case AdType.Rewarded:
@@ -155,14 +155,9 @@ internal class AdProviderAerServ : AdProvider
                     eventString += "PRELOAD_READY invoked!";
                     break;
 
-                // Needs at least four fields; fewer throws, is caught below, and then no result is
-                // reported.
+                // Only logged; needs at least four fields, and fewer throws and is caught below.
                 case 7://VC_READY:
                     eventString += "VC_READY invoked! Name: " + strings[0] + ", Amount: " + strings[1] + ", Buyer name: " + strings[2] + ", Buyer price: " + strings[3];
-                    if (AdProvider.Callback != null)
-                    {
-                        AdProvider.Callback.Process(AdResult.Closed);
-                    }
                     break;
 
                 // Reported as Closed, the same result as a completed ad.
