@@ -15,8 +15,5 @@ public class AddonAsset : IngameAsset
     {
         Work w = Work.Do( base.Initialize() );
         yield return w;
-
-        Work baseInitialize = Work.Do( base.Initialize() );
-        yield return baseInitialize;
     }
 }
