@@ -25,6 +25,8 @@ public class AndroidMediaLibrary
 		// The local frame frees the JNI references made in the loop all at once, including each
 		// unreleased CurrentItem.
 		UnityEngine.AndroidJNI.PushLocalFrame(0);
+		try
+		{
 
 		using (var player = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		using (var activity = player.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity"))
@@ -57,6 +59,16 @@ public class AndroidMediaLibrary
 			_finished = true;
 		}
 		
-		UnityEngine.AndroidJNI.PopLocalFrame(System.IntPtr.Zero);
+		}
+		catch (System.Exception e)
+		{
+			UnityEngine.Debug.LogException(e);
+			_tracks = new MediaTrack[0];
+			_finished = true;
+		}
+		finally
+		{
+			UnityEngine.AndroidJNI.PopLocalFrame(System.IntPtr.Zero);
+		}
 	}
 }
