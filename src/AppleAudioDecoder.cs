@@ -93,7 +93,7 @@ class AppleAudioDecoder : AudioDecoder
                     // The stream ends only when the native reader returns nothing and the current
                     // block has been delivered in full. The empty array tells the consumer that
                     // decoding is done.
-                    if (bufferLength <= 0 && outIndex == outputData.Length)
+                    if (bufferLength <= 0 && (outputData == null || outIndex == outputData.Length))
                     {
                         Utils.Printf("Exiting Decode loop for {0}", id.ToString());
                         callback(new float[0]);
@@ -105,6 +105,10 @@ class AppleAudioDecoder : AudioDecoder
                         inputData = new short[bufferLength];
                         Marshal.Copy(bufferData.dataPointer, inputData, 0, bufferLength);
                         XCode.CfRelease(bufferData.sbRef);
+                    }
+                    else
+                    {
+                        inputData = new short[0];
                     }
 
                   
@@ -133,11 +137,10 @@ class AppleAudioDecoder : AudioDecoder
                 // silence and the block is delivered.
                 if (inputData.Length == 0 && outIndex != 0)
                 {
-                    for (int i = outIndex; i < outputData.Length; ++i)
+                    for (; outIndex < outputData.Length; ++outIndex)
                     {
-                        outputData[i] = 0;
+                        outputData[outIndex] = 0;
                     }
-                    callback(outputData);
                 }
 
                 if (_interrupt)
