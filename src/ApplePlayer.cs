@@ -48,11 +48,12 @@ internal class ApplePlayer : MediaTrackPlayer
 
     private float _volume;
     private float _volumeRampTime;
+    private bool _disposed;
 
 
     /// <summary>
     /// Native player creation finishes asynchronously; until the handle arrives every call except
-    /// Pause and CanPlay throws.
+    /// Pause, CanPlay and Dispose throws.
     /// </summary>
     public ApplePlayer(MediaTrack track)
     {
@@ -61,7 +62,14 @@ internal class ApplePlayer : MediaTrackPlayer
         {
             if (work.Status == WorkStatus.RanToCompletion)
             {
-                handle = work.Result;
+                if (_disposed)
+                {
+                    _playerRelease(work.Result);
+                }
+                else
+                {
+                    handle = work.Result;
+                }
             }
         });
         Track = track;
@@ -159,11 +167,18 @@ internal class ApplePlayer : MediaTrackPlayer
 
     public override void Dispose()
     {
-        Stop();
-        // Stop runs first and throws on an empty handle, so Dispose can't run twice or before
-        // creation finishes.
-        _playerRelease(handle);
-        handle = IntPtr.Zero;
+        _disposed = true;
+        // A player that arrives after Dispose is released when creation finishes.
+        if (IsInvalid) return;
+        try
+        {
+            Stop();
+        }
+        finally
+        {
+            _playerRelease(handle);
+            handle = IntPtr.Zero;
+        }
     }
 
     public override bool IsPlaying { get { return _isPlaying; } }
