@@ -172,7 +172,11 @@ public class AssetManager : MonoBehaviour
 			ActiveShip = this.GetItemByServerId(Settings.ActiveShipStringId) as ShipAsset;
 			if(!string.IsNullOrEmpty(Settings.ActiveAddonStringId))
 			{
-				ActiveAddon = this.GetItemByServerId(Settings.ActiveAddonStringId) as AddonAsset;
+				var storedAddon = this.GetItemByServerId(Settings.ActiveAddonStringId) as AddonAsset;
+				if(storedAddon != null)
+				{
+					ActiveAddon = storedAddon;
+				}
 			}
 			
 			MainMenu.Current.AfterItemsLoaded();
