@@ -56,7 +56,7 @@ public class BindingScript : MonoBehaviour {
         get {
             // A binding with a source but no target serves as a data context for bindings below
             // it; AlwaysProvidesDataContext forces this even when a target exists.
-            return AlwaysProvidesDataContext || ((TargetObject == null) && (SourceObject != null));
+            return AlwaysProvidesDataContext || ((TargetObject == null) && (SourceObject != null || (!string.IsNullOrEmpty(SourceComponent) && string.IsNullOrEmpty(TargetComponent))));
         }
     }
 
@@ -328,8 +328,10 @@ public class BindingScript : MonoBehaviour {
         // The property is looked up on the runtime type of the context's converted value.
         // GetProperty throws if it is missing.
         _sourceOwner = _dataContextOwner.GetSourceValue();
-        PropertyInfo propertyInfo = GetProperty(_sourceOwner, SourceProperty);
-        _getMethodInfo = propertyInfo.GetGetMethod();
+        if (!string.IsNullOrEmpty(SourceProperty)) {
+            PropertyInfo propertyInfo = GetProperty(_sourceOwner, SourceProperty);
+            _getMethodInfo = propertyInfo.GetGetMethod();
+        }
     }
 
     private void UnsubscribeFromDataContext() {
@@ -358,7 +360,7 @@ public class BindingScript : MonoBehaviour {
             return;
         }
         if (SourceObject != null ||
-            ((SourceGameObject != null) && !string.IsNullOrEmpty(SourceComponent))) {
+            !string.IsNullOrEmpty(SourceComponent)) {
             return;
         }
         // An existing context is kept while it is still the nearest providing ancestor.
@@ -385,7 +387,9 @@ public class BindingScript : MonoBehaviour {
         if (_dataContextOwner.HasSourceValue) {
             // The getter is looked up again only when the value's runtime type changes; the same
             // type reuses the cached getter.
-            if ((_sourceOwner == null) || (_sourceOwner.GetType() != newSourceValue.GetType())) {
+            if (newSourceValue == null) {
+                _getMethodInfo = null;
+            } else if ((_sourceOwner == null) || (_sourceOwner.GetType() != newSourceValue.GetType())) {
                 ResolveRemoteSource();
             }
         }
@@ -472,6 +476,8 @@ public class BindingScript : MonoBehaviour {
         UnsubscribeFromDataContext();
         _sourceOwner = null;
         _targetOwner = null;
+        _getMethodInfo = null;
+        _setMethodInfo = null;
     }
 
     // Update is called once per frame
