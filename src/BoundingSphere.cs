@@ -252,6 +252,11 @@ class BoundingSphere : MonoBehaviour
     /// <returns>true if and only if equal on both points</returns>
     public static bool operator==(BoundingSphere lhs, BoundingSphere rhs)
     {
+        if ((UnityEngine.Object)lhs == null || (UnityEngine.Object)rhs == null)
+        {
+            return (UnityEngine.Object)lhs == (UnityEngine.Object)rhs;
+        }
+
         return lhs.center == rhs.center && lhs.Radius == rhs.Radius;
     }
 
