@@ -207,6 +207,16 @@ using MeldeNor.Advertisement;
 
         public static bool ClearToplist(IUserProfile user, HighscoreTrack track, Difficulty diff, int start = -1, int end = -1)
         {
+            if (start == -1)
+            {
+                start = 10;
+            }
+
+            if (end == -1)
+            {
+                end = 10;
+            }
+
             var key = Highscore2.GetKey(user, track, diff, start, end);
 
             return _dict.RemoveFirst(key);
@@ -565,7 +575,7 @@ using MeldeNor.Advertisement;
             if (SocialConnect.Current.FriendListAvailable && SocialConnect.Current.LocalUserAvailable)
             {
                 Work<IUserProfile[]> friendList = GetFriends();
-                yield return friendList;
+                yield return friendList.Important();
 
                 MusiLocalUser localUser = MusiLocalUser.LocalUser;
 
@@ -648,7 +658,7 @@ using MeldeNor.Advertisement;
 
         public static Work<MusicInfoScreenData> GetMusicInfoScreenData(string DatabaseId)
         {
-            return Get<MusicInfoScreenData>(MusicInfoDataKey, GetMusicInfoScreenDataInner(DatabaseId), CacheFlushCase.None);
+            return Get<MusicInfoScreenData>(MusicInfoDataKey + DatabaseId, GetMusicInfoScreenDataInner(DatabaseId), CacheFlushCase.None);
         }
 
         private static IEnumerator GetMusicInfoScreenDataInner(string DatabaseId)
