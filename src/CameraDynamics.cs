@@ -8,6 +8,7 @@ public class CameraDynamics : MonoBehaviour
     private float _lastX;
     private float _lastY;
     private float _lastMagnitude;
+    private bool _hasLastMagnitude;
   
     public float boost;
     public float boost2;
@@ -28,6 +29,11 @@ public class CameraDynamics : MonoBehaviour
         var distance = camera.transform.position - Ship.Current.transform.position;
         var magnitude = distance.z;
         var height = distance.y;
+        if (!_hasLastMagnitude)
+        {
+            _lastMagnitude = magnitude;
+            _hasLastMagnitude = true;
+        }
         // Positive when the camera's z offset to the ship shrank since last frame, which widens
         // the HUD field of view.
         var fovChange = (_lastMagnitude - magnitude) * boost;
