@@ -61,6 +61,10 @@ public class ChromaticAberration : MonoBehaviour
                 Graphics.Blit(sourceTexture, destTexture);
             }
         }
+        else
+        {
+            Graphics.Blit(sourceTexture, destTexture);
+        }
     }
 
     void Update()
