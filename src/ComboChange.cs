@@ -51,8 +51,8 @@ public class ComboChange : MonoBehaviour {
 		
 		HUDManagerScript.Current.LeftBar.SetLabel(Current._comboLabel);
 		
-		_alphaTween.from = _comboLabel.alpha;
-		_alphaTween.to = 0;
+		_alphaTween.from = 0;
+		_alphaTween.to = _comboLabel.alpha;
 		
 		_scaleTween.from = Vector3.zero;
 		_scaleTween.to = gameObject.transform.localScale;
