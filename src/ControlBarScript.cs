@@ -35,7 +35,7 @@ public class ControlBarScript : BarScript
 	private void Start ()
 	{
 		// Controls are filled from Settings before the toggle's change handler is attached.
-		SensSlider.value = Settings.Sensitivity;
+		SensSlider.value = Mathf.Lerp(SensSliderValueClamper.Min, SensSliderValueClamper.Max, Settings.Sensitivity);
 	    MagnetToggle.value = Settings.Magneto;
         
         MagnetToggle.OnValueChange += OnMagnetToggleChanged;
