@@ -93,10 +93,9 @@ internal class CubeScript : MonoPoolObject
     public DobozData DobozData;
 
     /// <summary>
-    /// Read when the component is created, so MusicData.Current must exist before cubes are
-    /// spawned.
+    /// Read in Initialize, so it always matches the track that FinalDistance comes from.
     /// </summary>
-    private PalyaData palya = MusicData.Current.Palya;
+    private PalyaData palya;
 
     /// <summary>
     /// Gets or sets the parent pool.
@@ -306,7 +305,8 @@ internal class CubeScript : MonoPoolObject
         _logic = logic;
         DobozTime = dd.Time;
         Lane = dd.Lane;
-        FinalDistance = MusicData.Current.Palya.Time2Distance(dd.Time);
+        palya = MusicData.Current.Palya;
+        FinalDistance = palya.Time2Distance(dd.Time);
         HitRadius = Radius + DobozManager.Current.ShipRadius;
         SqrHitRadius = HitRadius * HitRadius;
 
