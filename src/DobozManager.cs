@@ -164,10 +164,10 @@ internal class DobozManager : MonoBehaviour {
         // The first argument is written into uv.y of every vertex: 0 for good, 1 for bad. The
         // second is the part count: 2 combines inner and outer shells, 1 builds only one part for
         // the LOD mesh.
-        GoodCubeMesh = PrepareCube(0, 2, CubeMesh, outerFilter, innerFilter);
-        GoodCubeMeshLod = PrepareCube(0, 1, CubeMeshLod, outerFilter, innerFilter);
-        BadCubeMesh = PrepareCube(1, 2, CubeMesh, outerFilter, innerFilter);
-        BadCubeMeshLod = PrepareCube(1, 1, CubeMeshLod, outerFilter, innerFilter);
+        GoodCubeMesh = PrepareCube(0, 2, CubeMesh, innerFilter, outerFilter);
+        GoodCubeMeshLod = PrepareCube(0, 1, CubeMeshLod, innerFilter, outerFilter);
+        BadCubeMesh = PrepareCube(1, 2, CubeMesh, innerFilter, outerFilter);
+        BadCubeMeshLod = PrepareCube(1, 1, CubeMeshLod, innerFilter, outerFilter);
 
         // Once the meshes are baked, the template's child chain is destroyed and the stripped copy
         // replaces the serialized reference.
