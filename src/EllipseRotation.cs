@@ -114,7 +114,7 @@ class EllipseRotation : MonoBehaviour
                         _ellipse();
                     }
                 }
-                else if (x.phase == TouchPhase.Ended)
+                else if (x.phase == TouchPhase.Ended && allowRotate)
                 {
                     needLerp = true;
                     // The flick is clamped to ±4 radians. The target, t + ry, is then rounded to
@@ -225,7 +225,7 @@ class EllipseRotation : MonoBehaviour
         AMenuIsOpened = blockInput;
 
         // With no pending target, Amount starts from t + amount; otherwise amount is added to the
-        // pending target. From t = 0, amount π/2 (1.571) rounds to one slot (1.257).
+        // pending target.
         Amount += Math.Abs(Amount) <= Mathf.Epsilon ? (t + amount) : amount;
         float lerp = 0;
         Amount = MathUtils.RoundToNearestMultiple(Amount, RotationDegree);
@@ -295,9 +295,9 @@ class EllipseRotation : MonoBehaviour
         int dist = ind - but;
         if (Mathf.Abs(dist) > 2)
         {
-            dist = (int)-Mathf.Sign(dist);
+            dist -= (int)Mathf.Sign(dist) * Buttons.Length;
         }
-        LerpMenuButtons(dist * Mathf.PI / 2, 0.2f,
+        LerpMenuButtons(dist * RotationDegree, 0.2f,
             () =>
             {
                 if (Settings.Tutorial.TutorialQuest)
