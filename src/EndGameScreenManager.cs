@@ -241,7 +241,7 @@ class EndGameScreenManager : MonoBehaviour
             Rank.FinishAnimations();
             EndScoreManager.FinishAnimations();
 
-            if (UserResult.Status == WorkStatus.RanToCompletion)
+            if (UserResult != null && UserResult.Status == WorkStatus.RanToCompletion)
             {
                 Level.FinishAnimations();
                 Coin.FinishAnimations();
