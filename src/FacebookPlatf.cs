@@ -421,12 +421,12 @@ class FacebookPlatf : SocialPlatform
         }
         else if (!Authenticated)
         {
-            // Authentication loads user and friends together, so on success only a subscription is
-            // needed.
+            // Authentication loads user and friends together, so on success GetFriends finds the
+            // list or joins its download.
             this.Authenticate((arg1, arg2, arg3) =>
             {
                 if (arg1)
-                    SubscribeGetFriendCallback(callback);
+                    this.GetFriends(callback);
                 else if (callback != null)
                     callback(false, null);
             });  
@@ -461,12 +461,11 @@ class FacebookPlatf : SocialPlatform
         if (!Authenticated)
         {
             SocialPlatform.AuthEventHandler handler = default(SocialPlatform.AuthEventHandler);
-            
-            if (!IsAuthenticating)
-                Authenticate(null);
+            bool handled = false;
             
             handler = result =>
             {
+                handled = true;
                 if (result.Success)
                     this.Post(postObj, callback);
                 else
@@ -474,7 +473,19 @@ class FacebookPlatf : SocialPlatform
                 OnAuthenticateFinished -= handler;
             };
             
+            // Subscribed before Authenticate, whose login can finish inside the call.
             OnAuthenticateFinished += handler;
+            
+            if (!IsAuthenticating)
+                Authenticate((ok, user, error) =>
+                {
+                    if (ok || handled)
+                        return;
+                    handled = true;
+                    OnAuthenticateFinished -= handler;
+                    if (callback != null)
+                        callback(false, "Not authenticated");
+                });
             
             return;
         }
@@ -539,6 +550,7 @@ class FacebookPlatf : SocialPlatform
         {
             callback(false, request.error);
             yield return Work.Halt("FacebookPostInner failed with:" + request.error);
+            yield break;
         }
         
         Dictionary<string, object> response = Json.Deserialize(request.text) as Dictionary<string,object>; 
@@ -552,6 +564,7 @@ class FacebookPlatf : SocialPlatform
         else
         {
             callback(false, "Failed to create object");
+            yield break;
         }
 
         if (postObj != null)
