@@ -133,7 +133,7 @@ public class FlameGenerator : MonoBehaviour
         for (int i = 0; i < Sides; i++)
         {
             var position = index * Sides + i;
-            Set(ref _vertices[position], ref _angles[i], value * Multiplier);
+            Set(ref _vertices[position], ref _angles[i], value);
             // U is where the clamped radius falls between MinValue and MaxValue, from 0 to 1.
             _uvs[position] = new Vector2(Mathf.InverseLerp(MinValue, MaxValue, value), 0);
         }
