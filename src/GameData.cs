@@ -106,8 +106,8 @@ class GameData
         {
             Highscore2 currentPlayer = toplistResult[i];
 
-            // Only entries scoring below the local player are kept.
-            if (currentPlayer.Score < selfScore.Score)
+            // Only entries scoring at or above the local player are kept.
+            if (currentPlayer.Score >= selfScore.Score)
             {
                 betterScores.Add(currentPlayer);
             }
