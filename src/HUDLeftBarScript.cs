@@ -202,6 +202,9 @@ class HUDLeftBarScript : MonoBehaviour
             ComboDecrement();
         }
 
+		if (_targetLevel < 0f)
+			_targetLevel = 0f;
+
 		if (_targetLevel <= _currentLevel)
 			DecrementBarLevel(_targetLevel);
 		else
@@ -240,6 +243,7 @@ class HUDLeftBarScript : MonoBehaviour
 
 	private void IncrementBarLevel(float value)
 	{
+		decrementing = false;
 		increment = IncrementBarLevelInner(value);
 		incrementing = increment.MoveNext();
 	}
@@ -284,6 +288,7 @@ class HUDLeftBarScript : MonoBehaviour
 
 	private void DecrementBarLevel(float value)
 	{
+		incrementing = false;
 		decrement = DecrementBarLevelInner(value);
 		decrementing = decrement.MoveNext();
 	}
@@ -332,10 +337,10 @@ class HUDLeftBarScript : MonoBehaviour
 			() =>
 			{
 				_isAnimatingLabel = false;
-			});
+			}, true);
 
 			_comboLabelTween.PlayReverse();
-		});
+		}, true);
 
 		if (!_isAnimatingLabel)
 		{

@@ -97,6 +97,7 @@ public class GameTests : HostTest
 					count--;
 					combo /= 2;
 				}
+				level = Mathf.Max(level, 0f);
 			}
 		}
 	}
