@@ -80,7 +80,7 @@ internal class IngameInfo : MonoBehaviour
             return _numberOfBlockCubeCollected;
         }
         set {
-            if ((_lastBlockCubeCollectedTime - Time.time) > 1.5f)
+            if ((Time.time - _lastBlockCubeCollectedTime) < 1.5f)
             {
                 doubleFailSucces = true;
                 FireEvent(DoubleFailAchived, 1);
@@ -307,9 +307,8 @@ internal class IngameInfo : MonoBehaviour
             FireEvent(MediumCompleted, Settings.HardCompleted + Settings.MediumCompleted);
             FireEvent(HardCompleted, Settings.HardCompleted);
         }
+        endTime = Time.time;
         Settings.TotalTime += TotalTime;
         Settings.TotalPoint += Point;
-
-        endTime = Time.time;
     }
 }
