@@ -25,6 +25,7 @@ public class LevelObject : MonoBehaviour {
     }
 
 	int _xp;
+	bool _leveledUp;
 	Work OuterWork;
 	Work InnerWork;
 	
@@ -121,6 +122,7 @@ public class LevelObject : MonoBehaviour {
 			LevelOuterSprite.fillAmount = 0;
 		}
 
+		_leveledUp = true;
 		yield return Work.Do (LevelUp (), true);
 	}
 
@@ -145,7 +147,8 @@ public class LevelObject : MonoBehaviour {
 		yield return Work.Delay(1);
 		
 		//Show Rewards for uppping the level
-		if(EndGameScreenManager.Current.rewardsForLevelUp != null && EndGameScreenManager.Current.rewardsForLevelUp.Length > 0) {
+		if(_leveledUp && EndGameScreenManager.Current.rewardsForLevelUp != null && EndGameScreenManager.Current.rewardsForLevelUp.Length > 0) {
+			_leveledUp = false;
 			RewardScreenBinding.Current.ShowRewardsFor(EndGameScreenManager.Current.rewardsForLevelUp);
 		}
 		
@@ -156,8 +159,8 @@ public class LevelObject : MonoBehaviour {
 	IEnumerator LevelUp() {
 		PlayAudio.Current.Play(Sound.LevelUp);
 
-		LevelUpAnimation.Play();
 		LevelUpAnimation.Stop();
+		LevelUpAnimation.Play();
 		yield return null;
 	}
 }
