@@ -103,7 +103,8 @@ namespace MeldeNor.Networking
 
         void OnDestroy()
         {
-            Current = null;
+            if( Current == this )
+                Current = null;
         }
 
         public void Init( bool isItPlatfChange )
