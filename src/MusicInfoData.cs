@@ -98,7 +98,9 @@ public class MusicInfoData : MonoBehaviour {
 		if (MusicData.Current.MusicInfo.HotListPosition > 0) {
 			HotlistObject.SetActive (true);
 			HotlistLabel.text = MusicData.Current.MusicInfo.HotListPosition.ToString ();
-		} //if
+		} else {
+			HotlistObject.SetActive (false);
+		} //if_else
 
 		HighscoreContainer.SetActive (true); //Activating the highscore if we are having it. 
 
