@@ -93,7 +93,7 @@ class NLayerDecoder : AudioDecoder
 
             }
 
-            if (outBuffer.Length != 0)
+            if (outBuffer == null || outBuffer.Length != 0)
             {
                 outBuffer = new short[0];
                 callback(outBuffer);
@@ -108,7 +108,11 @@ class NLayerDecoder : AudioDecoder
     public override void Dispose()
     {
         // The decode thread is stopped before the reader it reads from is disposed.
-        decoderThread.Abort();
+        if (decoderThread != null)
+        {
+            decoderThread.Abort();
+            decoderThread.Join();
+        }
         reader.Dispose();
     }
 }
