@@ -80,8 +80,8 @@ internal class NLayerPlayer : MediaTrackPlayer
 
 	public override void Play()
 	{
-		// An existing clip on the shared source is kept, even one left by another player.
-		if (_player.clip == null)
+		// The shared source is given this player's clip unless it already holds it.
+		if (_player.clip != _ac)
 		{
 			_player.clip = _ac;			
 		}
