@@ -354,8 +354,9 @@ internal class OctObject<T>
                 {
                     list.AddRange(o.Items);
                 }
-                foreach (var leaf in _leaves.buffer)
+                for (var i = 0; i < _leaves.size; i++)
                 {
+                    var leaf = _leaves.buffer[i];
                     leaf.GetAll(list);
                 }
             }
