@@ -130,6 +130,9 @@ class PCMProcesser : IDisposable
         }
         catch (Exception)
         {
+            // Nobody reads this queue any more; disposing it keeps AddSamples from blocking.
+            processerFrames.Dispose();
+            _processerFinished = true;
         }
     }
 
@@ -165,14 +168,15 @@ class PCMProcesser : IDisposable
 
             _decoder.Track.Fingerprint = Convert.ToBase64String(unitBytes);
 
-            // Set only on success. After an exception this stays false, and Finished never becomes
-            // true.
+            // Also set after an exception, so Finished still becomes true; Fingerprint is then left
+            // unset.
             _fingerprinterFinished = true;
 
         }
         catch (Exception)
         {
-
+            fingerprinterFrames.Dispose();
+            _fingerprinterFinished = true;
         }
     }
 
