@@ -84,7 +84,7 @@ internal class PalyaData : MyReadOnlyCollection<TrackPosition>
         {
             index = 0;
         }
-        if (index >= Positions.Length)
+        if (index >= Positions.Length - 1)
         {
             index = Count - 1;
         }
@@ -149,7 +149,7 @@ internal class PalyaData : MyReadOnlyCollection<TrackPosition>
         {
             index = 0;
         }
-        if (index >= Positions.Length)
+        if (index > Positions.Length - 1)
         {
             index = Positions.Length - 1;
         }
