@@ -129,8 +129,9 @@ class Palyafeny : MonoBehaviour
                 index = child.Value.SetDistance(newDistance, index);
             }
 
+            var next = child.Next;
             child.Value.ManualUpdate();
-            child = child.Next;
+            child = next;
         }
 
         index = _firstRow.SetDistance(distance, index);
