@@ -147,8 +147,8 @@ class PalyafenyChild : RecyclingMonoPoolObject<PalyafenyChild>, IVisibilityTarge
         if (Node != null && _owner != default(Palyafeny))
         {
             // Add returns false for a source already recorded. The row leaves only on such a
-            // repeat while two sources are held, and only while it has a pool node and an owner.
-            if (!_signallers.Add(source) && _signallers.Count == 2)
+            // repeat, and only while it has a pool node and an owner.
+            if (!_signallers.Add(source))
             {
                 _owner.Virtualize(this);
             }
