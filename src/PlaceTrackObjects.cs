@@ -126,7 +126,7 @@ class PlaceTrackObjects : MonoBehaviour
     {
         Vector3 min = new Vector3();
         Vector3 max = new Vector3();
-        float minDistance = 0f;
+        float minDistance = float.MaxValue;
         float maxDistance = 0f;
 
         for (int i = 0; i < positions.Length; i++)
