@@ -51,8 +51,8 @@ class PointsPoolManager : MonoBehaviour
 
         GainedPointPoolObject newPoint = pool.Get();
         newPoint.realPoint = pointsToShow;
-        newPoint.point = amount;
-        newPoint.Label.text = "+" + amount.ToString();
+        newPoint.point = pointsToShow;
+        newPoint.Label.text = "+" + pointsToShow.ToString();
         if (SpawnLeft)
             newPoint.GetComponent<Animation>().Play("MiniLabelAnimLeft");
         else
