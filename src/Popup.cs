@@ -142,6 +142,17 @@ class Popup : MonoBehaviour
                 Tweens[i].Play(false);
             }
         }
+        else
+        {
+            // With no tweens there is nothing to wait for, so the popup is destroyed at once.
+            Destroy(this.gameObject);
+            EventHandler<PopupClosedEventArgs> handler = this.OnPopupClosed;
+            if (handler != null)
+            {
+                handler(this, new PopupClosedEventArgs(senderKey));
+                OnPopupClosed = null;
+            }
+        }
 
         // Setting closed ends Loop, which completes the Job. The Job result is the key of the
         // button that closed the popup.
