@@ -333,7 +333,7 @@ internal class PopupScreenManager : MonoBehaviour
                 if (AssetManager.Current.GetItemById(52).PlayerHas)
                 {
                     PopupScreenBinding.Current.CreateChristmasPopup(true);
-                    WebService.ModifyActiveSetup(52, AssetManager.ActiveAddon.Id);
+                    WebService.ModifyActiveSetup(52, AssetManager.ActiveAddon == null ? -1 : AssetManager.ActiveAddon.Id);
                     ShipAsset tmp = AssetManager.Current.GetItemById(52) as ShipAsset;
                     if (tmp != null)
                         AssetManager.ActiveShip = tmp;
