@@ -17,10 +17,11 @@ public class PrintPixelCoords : MonoBehaviour
 	//The widget this class will print the pixels for
 	public Transform target;
 
-    Camera camera = Camera.main;
+    Camera camera;
 
 	void Update () 
 	{
+	    if (camera == null) camera = Camera.main;
 	    Bounds bounds = NGUIMath.CalculateAbsoluteWidgetBounds(target);
 		
         Vector2 horizontal = new Vector2(bounds.size.x, 0);
