@@ -50,6 +50,8 @@ public class Projection2 : MonoBehaviour
     public void DrawProjection(Vector3 position, bool toFront)
     {
         this.gameObject.SetActive(true);
+        this.transform.position = position;
+        DrawProjection();
         if (toFront)
         {
             LineMaterial.shader = ToFrontShader;
@@ -58,8 +60,6 @@ public class Projection2 : MonoBehaviour
         {
             LineMaterial.shader = NormalShader;
         }
-        this.transform.position = position;
-        DrawProjection();
     }
 
     public void DrawProjection()
@@ -97,7 +97,8 @@ public class Projection2 : MonoBehaviour
 
         for (int i = 1; i < ProjectionData.Length; i++)
         {
-            var newPoint = MusicData.Current.Palya[i * (each - 1)].Position;
+            int sampleIndex = each > 1 ? i * (each - 1) : i * (MusicData.Current.Palya.Count - 1) / ProjectionResolution;
+            var newPoint = MusicData.Current.Palya[sampleIndex].Position;
 
             UpdateBounds(newPoint);
 
