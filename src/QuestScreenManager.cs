@@ -48,6 +48,7 @@ public class QuestScreenManager : MonoBehaviour
     {
         // The object is activated first so its tweens can play.
         gameObject.SetActive(true);
+        IsOpened = true;
         Show();
     }
 
