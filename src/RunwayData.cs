@@ -76,6 +76,11 @@ class RunwayData : MonoBehaviour
     /// </summary>
     public RunwayData Calculate(PalyaData pdata)
     {
+        if (Position == RunwayPosition.Start)
+            EndingSpeed = pdata[0].Speed;
+        else
+            StartingSpeed = pdata.Last().Speed;
+
         //Calc lookup
         float[] Lookup = new float[(int)(RunwayTime * 100)];
         float Distance = 0;
@@ -94,7 +99,7 @@ class RunwayData : MonoBehaviour
             // The start runway lies behind the first track point and ends on it; the end runway
             // starts at the last point and runs forward.
             TrackPosition po = pdata[0];
-            StartPosition = po.Rotation * Quaternion.Euler(0, 180, 0) * (Vector3.forward * Distance);
+            StartPosition = po.Position + po.Rotation * Quaternion.Euler(0, 180, 0) * (Vector3.forward * Distance);
             EndingSpeed = po.Speed;
             EndPosition = po.Position;
             Rotation = po.Rotation;

@@ -72,6 +72,7 @@ public class PickerTests : HostTest
 		Assert.True(track.Count >= 6500, "one position per 10 ms");
 		Assert.NotEmpty(track.Cubes);
 		Assert.NotNull(track.StartRunway);
+		Assert.True(track.StartRunway.Length > 0 && track.EndRunway.Length > 0, "a runway has no length");
 		Assert.True(RunUntil(() => (bool)SceneKit.Get(StartGameButton.Current, "_isSongReady")), "the start button was not enabled");
 		Assert.Equal("100%", Engine.FindByPath(Progress + "Progress/Indicator/Percent").GetComponent<UILabel>().text);
 		Assert.Equal(Difficulty.Easy, DifficultyLevel.CurrentDifficulty);
