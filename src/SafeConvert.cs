@@ -150,6 +150,16 @@ static class SafeConvert
             }
         }
 
+        try
+        {
+            var con = obj as IConvertible;
+            if (con != null)
+            {
+                return con.ToDouble(null);
+            }
+        }
+        catch (InvalidCastException) { }
+        catch (OverflowException) { }
         return 0;
     }
 
@@ -185,6 +195,16 @@ static class SafeConvert
             }
         }
 
+        try
+        {
+            var con = obj as IConvertible;
+            if (con != null)
+            {
+                return con.ToSingle(null);
+            }
+        }
+        catch (InvalidCastException) { }
+        catch (OverflowException) { }
         return 0;
     }
 
