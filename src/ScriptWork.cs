@@ -15,7 +15,7 @@ internal class ScriptWork : Work
 	public ScriptWork(IEnumerator enumerator, bool schedule, bool execFirst, Behaviour script, GameObject owner, bool runIfScriptDisabled = false, bool runIfInactive = false) : base(enumerator, false, false)
 	{
 		Script = script;
-		gameObject = script.gameObject;
+		gameObject = owner;
 		RunIfInactive = runIfInactive;
 		RunIfScriptDisabled = runIfScriptDisabled;
 		ExecuteFirst = execFirst;
