@@ -21,11 +21,11 @@ public class SetTweenValueOnStart : MonoBehaviour
 	/// </summary>
 	private IEnumerator Start()
 	{
-		Anchor.enabled = true;
-		Stretch.enabled = true;
+		if(Anchor != null) Anchor.enabled = true;
+		if(Stretch != null) Stretch.enabled = true;
 		
-		Anchor.ForceUpdate();
-		Stretch.ForceUpdate();
+		if(Anchor != null) Anchor.ForceUpdate();
+		if(Stretch != null) Stretch.ForceUpdate();
 		
 		//Wait for some amount of time
 		for(int i = 0; i < WaitFrames; ++i)
