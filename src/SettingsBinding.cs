@@ -80,7 +80,7 @@ public class SettingsBinding : MonoBehaviour
     private void HandleMainMenuFade()
     {
         gameObject.SetActive(true);
-        PlayTweens(true, this.HandleOpen);
+        PlayTweens(true);
         this.HandleOpen();
     }
     
@@ -126,6 +126,7 @@ public class SettingsBinding : MonoBehaviour
     /// </summary>
     private void AdjustBackgroundTween(bool Shorter)
     {
+        if (Tweens == null || Tweens.Length <= 0) return;
         if (Shorter)
         {
             this.Tweens[0].duration = ShortestTween.duration;
@@ -148,6 +149,8 @@ public class SettingsBinding : MonoBehaviour
             
             Tweens[i].Play(forward);
         }
+        if (Callback != null)
+            EventDelegate.Add(Tweens[LongestTweenIndex].onFinished, Callback, true);
     }
 
     /// <summary>
