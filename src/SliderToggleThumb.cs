@@ -46,7 +46,7 @@ class SliderToggleThumb : MonoBehaviour
     public bool value {
         get
         {
-            bool toggleVal = Mathf.Abs(Slider.value - this.Min) < Mathf.Abs(Slider.value - this.Max);
+            bool toggleVal = Mathf.Abs(Slider.value - this.Max) < Mathf.Abs(Slider.value - this.Min);
             return toggleVal;
         }
         set {
