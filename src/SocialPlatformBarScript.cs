@@ -123,6 +123,7 @@ public class SocialPlatformBarScript : BarScript
             this.InputBlocker = false;
             this.BackButtonCollider.SetActive(false);
             Settings.SocialPlatform = SocialPlatformType.None;
+            this.ActiveTab = SocialPlatformType.None;
         }
     }
 

@@ -157,6 +157,11 @@ public class AccountTests : HostTest
 		Assert.True(RunUntil(() => Opened("Settings Screen"), 5), "the settings did not open");
 		Assert.True(Engine.FindByPath(Screen + "Help Bar").activeInHierarchy);
 		Assert.EndsWith("Server: " + Server.BaseUrl.Substring(7, Server.BaseUrl.Length - 15), Text(Screen + "Help Bar/Support"));
+
+		// The account tab offline raises no error about the saved platform.
+		TapAndSettle(Screen + "Tabs/Account");
+		Frames(3);
+		Assert.Null(Engine.FindByPath("UI Root/Popup"));
 	}
 
 	[Fact]
