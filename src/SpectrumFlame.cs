@@ -20,7 +20,7 @@ public class SpectrumFlame : MonoBehaviour
 	
     void Update()
     {
-        if (liveFlame)
+        if (liveFlame && SpectrumAnalyzer.Current != null)
             Target.AddNewValue(SpectrumAnalyzer.Current.CurrentAverage / 4f);
         else
             Target.AddNewValue(Ship.Current.NormalizedSpeed * 2f);
