@@ -251,6 +251,12 @@ class ToplistContainer : Util.Container
 
 			Rows[i] = null;
 		}
+		for(int j=count; j<Rows.Length; j++)
+		{
+			if(Rows[j]!=null){
+				Object.Destroy(Rows[j].gameObject);
+			}
+		}
 		Rows = null;
 	}
 	
