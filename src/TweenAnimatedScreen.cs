@@ -13,8 +13,8 @@ public class TweenAnimatedScreen : MenuScreen
 	protected override void HandleOpen()
 	{
         
-		PlayTweens(true, FinishOpen);
 		AdjustBackgroundTween(true);
+		PlayTweens(true, FinishOpen);
 	}
 
 	protected override void HandleClose()
@@ -67,6 +67,10 @@ public class TweenAnimatedScreen : MenuScreen
 	/// </summary>
 	protected void AdjustBackgroundTween(bool Shorter)
 	{
+		if(Tweens == null || Tweens.Length == 0)
+		{
+			return;
+		}
 		if(Shorter)
 		{
 			Tweens[0].duration = ShortestTween.duration;
