@@ -117,7 +117,6 @@ internal class VertexMapping : List<VertexRow>
                 reached = true;
                 index -= 1;
                 SetRow(this[r++], _data[index++], vertices, uv, offset);
-                r++;
                 continue;
             }
 
