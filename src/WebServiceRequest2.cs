@@ -246,7 +246,7 @@ internal static class WebServiceRequest2 {
             return errorCode;
         }
 
-        if (!ht.ContainsKey("session_id") || !MusiLocalUser.LocalUser.SessionId.Equals(ht["session_id"])) {
+        if (!ht.ContainsKey("session_id") || !(MusiLocalUser.LocalUser.SessionId ?? string.Empty).Equals(ht["session_id"])) {
             Debug.Log(ht["session_id"]);
             Debug.Log(MusiLocalUser.LocalUser.SessionId);
             Debug.Log((object) MusiLocalUser.LocalUser.SessionId == ht["session_id"]);
