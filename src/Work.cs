@@ -477,8 +477,8 @@ internal class Work : IEquatable<Work>
 	}
 
 	/// <summary>
-	/// Repeat calls do nothing. Handlers are dropped here, so anything raised after completion
-	/// reaches none of them. Halted, Faulted and Canceling statuses are kept, which is why callers
+	/// Repeat calls do nothing. Handlers are dropped here (Canceled is kept while canceling, for
+	/// MarkCanceled to raise). Halted, Faulted and Canceling statuses are kept, which is why callers
 	/// set Status before calling this.
 	/// </summary>
 	public void MarkComplete(bool unregister = true)
@@ -496,7 +496,9 @@ internal class Work : IEquatable<Work>
 		Progress = 1;
 
 		ExceptionCaught = null;
-		Canceled = null;
+		if (Status != WorkStatus.Canceling) {
+			Canceled = null;
+		}
 
 		_subwork = null;
 
@@ -654,8 +656,8 @@ internal class Work : IEquatable<Work>
 			yield break;
 		}
 
-		// && binds tighter than ||, so this reads (haltOnFailure && faulted) || !completed.
-		while (works.Any(work => haltOnFailure && work.IsFaulted || !work.IsCompleted)) {
+		// Stops once all are completed, or early on a failure when haltOnFailure is set.
+		while (!(haltOnFailure && works.Any(work => work.IsFaulted)) && works.Any(work => !work.IsCompleted)) {
 			yield return null;
 		}
 
