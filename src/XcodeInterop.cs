@@ -289,8 +289,9 @@ internal static class XCode
     }
 
     public static string GetBundleVersion() {
-        // Reads the Android package's versionName through JNI, not through the native functions
-        // above; the using blocks release the Java references.
+        if (Application.platform == RuntimePlatform.IPhonePlayer) return _getBundleVersion();
+        // Elsewhere, reads the Android package's versionName through JNI; the using blocks release
+        // the Java references.
         using (var actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
             using (var act = actClass.GetStatic<AndroidJavaObject>("currentActivity")) {
                 using (var pmClass = act.Call<AndroidJavaObject>("getPackageManager")) {
