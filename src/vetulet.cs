@@ -67,7 +67,7 @@ public class vetulet : MonoBehaviour
 
         // Maps the height range onto M. In y*Emelkedes+Tolas, which is (y-max)*Emelkedes, the
         // highest point lands at 0 and the lowest at -140.
-        float Emelkedes = (M / (max - min));
+        float Emelkedes = (max != min) ? (M / (max - min)) : 0.0f;
         Emelkedes = Mathf.Abs (Emelkedes);
         float Tolas = (max * Emelkedes) * -1.0f;
 
