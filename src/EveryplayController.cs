@@ -21,7 +21,8 @@ internal class EveryplayController : MonoBehaviour
 
 	void OnDestroy()
 	{
-		Instance = null;
+		if (Instance == this)
+			Instance = null;
 	}
 
 	public void StartRecording()

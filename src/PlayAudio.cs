@@ -20,7 +20,8 @@ public class PlayAudio : MonoBehaviour
 
     void OnDestroy()
     {
-        Current = null;
+        if (Current == this)
+            Current = null;
     }
 
     public float Play(int n)

@@ -26,7 +26,8 @@ class SocialConnect : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		Current = null;
+		if (Current == this)
+			Current = null;
 	}
 	
 	public bool Authenticated { get { return HasActivePlatformSelected ? ActivePlatform.Authenticated : false; } }

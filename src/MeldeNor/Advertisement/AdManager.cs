@@ -55,7 +55,8 @@ namespace MeldeNor.Advertisement
 
 		void OnDestroy()
 		{
-			Current = null;
+			if (Current == this)
+				Current = null;
 		}
 
 		static string ConfigurationPath
