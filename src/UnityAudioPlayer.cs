@@ -94,7 +94,7 @@ internal class UnityAudioPlayer : MediaTrackPlayer
 
 	public override void Play()
 	{
-		if (_player.clip == null)
+		if (_player.clip != _ac)
 		{
 			_player.clip = _ac;			
 		}
