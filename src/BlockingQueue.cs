@@ -10,12 +10,12 @@ class BlockingQueue<T>
     private readonly Queue<T> queue = new Queue<T>();
     public readonly int maxSize;
     bool _disposed = false;
-    string namE;
+    string _name;
 
     public BlockingQueue( int maxSize, string name )
     {
         this.maxSize = maxSize;
-        namE = name;
+        _name = name;
     }
 
     public bool IsDisposed

@@ -165,21 +165,21 @@ public class MusicInfoData : MonoBehaviour {
 	/// </summary>
 	private void HandleOnDiffChange(GameObject myGameObject = null) {
 		//Whether the max score should be shown.
-		var flag = true;
+		var showMaxScore = true;
 
 		// The label always gets its prefix. The score is appended only when it is above 0;
 		// otherwise the label is hidden through alpha.
 		MaxScore.text = Localization.Get ("*MaxScore*") + ": ";
 
-		// A difficulty outside these three leaves flag true and the player list unchanged, so only
-		// the prefix is shown.
+		// A difficulty outside these three leaves showMaxScore true and the player list unchanged,
+		// so only the prefix is shown.
 		switch (DifficultyLevel.CurrentDifficulty) {
 		case Difficulty.Easy:
 			//If we know the normal score of this stuff, give me just the normal score. Normal score is the total score I'm assuming
 			if (MusicData.Current.Track.EasyNormScore > 0)
 				MaxScore.text += MusicData.Current.Track.EasyNormScore.ToString();
 			else
-				flag = false;
+				showMaxScore = false;
 			//Setting up our list of the player with data from the server.
 			if (MusicData.Current.MusicInfo != null)
 				SetPlayerList (MusicData.Current.MusicInfo.PlayerListEasy);
@@ -189,7 +189,7 @@ public class MusicInfoData : MonoBehaviour {
 			if (MusicData.Current.Track.NormalNormScore > 0)
 				MaxScore.text += MusicData.Current.Track.NormalNormScore.ToString();
 			else
-				flag = false;
+				showMaxScore = false;
 			//Showing me the player list
 			if (MusicData.Current.MusicInfo != null)
 				SetPlayerList (MusicData.Current.MusicInfo.PlayerListNormal);
@@ -199,13 +199,13 @@ public class MusicInfoData : MonoBehaviour {
 			if (MusicData.Current.Track.HardNormScore > 0)
 				MaxScore.text += MusicData.Current.Track.HardNormScore.ToString();
 			else
-				flag = false;
+				showMaxScore = false;
 			//Showing me the player list.
 			if (MusicData.Current.MusicInfo != null)
 				SetPlayerList (MusicData.Current.MusicInfo.PlayerListHard);
 			break;
 		} //DifficultyLevel.CurrentDifficulty
-		MaxScore.alpha = flag ? 1f : 0f;
+		MaxScore.alpha = showMaxScore ? 1f : 0f;
 	} //HandleOnDiffChange
 
 	/// <summary>

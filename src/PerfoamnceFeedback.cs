@@ -17,7 +17,7 @@ public class PerfoamnceFeedback : MonoBehaviour {
     public float zoffset = 0;
     public float XOffsetDivisor = 3;
     public float UpOffset = 2;
-    private UILabel label1, label2;
+    private UILabel positiveLabel, negativeLabel;
     private UIWidget[] widgets;
     public float lastDistance = 0;
     public bool twoD;
@@ -32,8 +32,8 @@ public class PerfoamnceFeedback : MonoBehaviour {
         {
             _transform = transform;
             followTrans = Camera.main.transform;
-            label1 = Positive.GetComponent<UILabel>();
-            label2 = Negative.GetComponent<UILabel>();
+            positiveLabel = Positive.GetComponent<UILabel>();
+            negativeLabel = Negative.GetComponent<UILabel>();
             widgets = GetComponentsInChildren<UIWidget>();
             _scoreAnimation = Work.Do(PlayAnimation(), true);
         }
@@ -72,13 +72,13 @@ public class PerfoamnceFeedback : MonoBehaviour {
                     if (ScoreManager.Current.CurrentPercentage >= bestPercentage)
                     {
                         Positive.Play();
-                        Utils.Printf("PERFOAMNCEFEEDBACK: Feedback title is: {0}", label1.text);
+                        Utils.Printf("PERFOAMNCEFEEDBACK: Feedback title is: {0}", positiveLabel.text);
                     }
 
                     else
                     {
                         Negative.Play();
-                        Utils.Printf("PERFOAMNCEFEEDBACK: Feedback title is: {0}", label2.text);
+                        Utils.Printf("PERFOAMNCEFEEDBACK: Feedback title is: {0}", negativeLabel.text);
                     }
 
                     // While either animation plays, widget visibility is refreshed and the panel
@@ -90,8 +90,8 @@ public class PerfoamnceFeedback : MonoBehaviour {
                             widgets[i].UpdateVisibility(false, true);
                         }
 
-                        label1.UpdateVisibility(false, true);
-                        label2.UpdateVisibility(false, true);
+                        positiveLabel.UpdateVisibility(false, true);
+                        negativeLabel.UpdateVisibility(false, true);
                         Panel.Invalidate(true);
                         yield return null;
                     }

@@ -334,9 +334,9 @@ internal class PopupScreenManager : MonoBehaviour
                 {
                     PopupScreenBinding.Current.CreateChristmasPopup(true);
                     WebService.ModifyActiveSetup(52, AssetManager.ActiveAddon == null ? -1 : AssetManager.ActiveAddon.Id);
-                    ShipAsset tmp = AssetManager.Current.GetItemById(52) as ShipAsset;
-                    if (tmp != null)
-                        AssetManager.ActiveShip = tmp;
+                    ShipAsset christmasShip = AssetManager.Current.GetItemById(52) as ShipAsset;
+                    if (christmasShip != null)
+                        AssetManager.ActiveShip = christmasShip;
                 }
                 else
                 {

@@ -39,19 +39,19 @@ public class ProgressMeter : MonoBehaviour
 
     public static void Sample(float time, float maxTime)
     {
-        float asd = time / maxTime;
-        if (asd < Limit1)
+        float progress = time / maxTime;
+        if (progress < Limit1)
         {
-            float a = asd / Limit1;
+            float a = progress / Limit1;
             Current.transform.localPosition = Vector3.Lerp(Current.Point1.transform.localPosition, Current.Point2.transform.localPosition, a);
         }
-        else if (asd < Limit1 + Limit2) {
-            float a = (asd - Limit1) / Limit2;
+        else if (progress < Limit1 + Limit2) {
+            float a = (progress - Limit1) / Limit2;
             Current.transform.localPosition = Vector3.Lerp(Current.Point2.transform.localPosition, Current.Point3.transform.localPosition, a);
         }
         else {
             // The last leg uses Limit1 as its share, matching the doubled first leg in Start.
-            float a = (asd - Limit1 - Limit2) / Limit1;
+            float a = (progress - Limit1 - Limit2) / Limit1;
             Current.transform.localPosition = Vector3.Lerp(Current.Point3.transform.localPosition, Current.Point4.transform.localPosition, a);
         }
     }

@@ -56,9 +56,9 @@ class SegmentGenerator
                 while (_inBuffer < _bufferSize)
                 {
                     // When Generate returns false the stream ends, and that slot is never counted.
-                    bool val = !_map.Generate(ref _currentIndex, _vectors[_head], _uvs[_head]);
+                    bool reachedEnd = !_map.Generate(ref _currentIndex, _vectors[_head], _uvs[_head]);
                     _indices[_head] = _currentIndex;
-                    if (val)
+                    if (reachedEnd)
                     {
                         ReachedEnd = true;
                         _enabled = false;

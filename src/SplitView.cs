@@ -76,12 +76,12 @@ public class SplitView : MonoBehaviour
     /// </summary>
     private void Move()
     {
-        BoundsCorners lifkBounds = BoundsCorners.Create(LeftSide.transform, Camera.main);
+        BoundsCorners leftBounds = BoundsCorners.Create(LeftSide.transform, Camera.main);
         BoundsCorners rightBounds = BoundsCorners.Create(RightSide.transform, Camera.main);
 
         Vector3 Top = Camera.main.ScreenToWorldPoint(Vector3.zero);
         Bounds rightToLeftBounds = NGUIMath.CalculateAbsoluteWidgetBounds(RightSide.transform);
-        Vector3 temp = Camera.main.ScreenToWorldPoint(lifkBounds.PixelTopRight);
+        Vector3 temp = Camera.main.ScreenToWorldPoint(leftBounds.PixelTopRight);
         temp.x = 0;
         temp.y -= rightToLeftBounds.extents.y;
         RightSide.transform.position = temp;

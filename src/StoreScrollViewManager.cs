@@ -786,12 +786,12 @@ class StoreScrollViewManager : MonoBehaviour
         }
 
         // Get & Set tween start pos.
-        TweenPosition een = TweenInContainer.GetComponent<TweenPosition>();
+        TweenPosition tweenIn = TweenInContainer.GetComponent<TweenPosition>();
         Vector2 currentSize = new Vector2(GetComponent<UIWidget>().width, GetComponent<UIWidget>().height);
         UIWidget originalWidget = Prefab.GetComponent<UIWidget>();
         // The tween starts one full widget width to the right, so the items slide in from
         // off-screen.
-        een.from = new Vector3(currentSize.x, Grid.transform.localPosition.y, 0);
+        tweenIn.from = new Vector3(currentSize.x, Grid.transform.localPosition.y, 0);
         
 
         //the item on the left side of center shouldn't be clipped
@@ -799,13 +799,13 @@ class StoreScrollViewManager : MonoBehaviour
         // Lands the first item's centre in the middle of this widget, minus the centering offset.
         // Example: width 1000, prefab width 200, offset 0 gives x = 500 - 100 = 400. With the
         // target at index 2 and cellWidth 250, x = 400 - 500 = -100.
-        een.to = new Vector3((currentSize.x / 2) - ((originalWidget.width / 2f) + centeringOffset), Grid.transform.localPosition.y, 0);
+        tweenIn.to = new Vector3((currentSize.x / 2) - ((originalWidget.width / 2f) + centeringOffset), Grid.transform.localPosition.y, 0);
 
 
         //if the out tween will happen in parallel, sync the tween timing.
-        TweenPosition presence = TweenOutContainer.GetComponent<TweenPosition>();
-        float presenceDist = Mathf.Abs(presence.from.x - presence.to.x);
-        float dist = Mathf.Abs(een.from.x - een.to.x);
+        TweenPosition tweenOut = TweenOutContainer.GetComponent<TweenPosition>();
+        float tweenOutDist = Mathf.Abs(tweenOut.from.x - tweenOut.to.x);
+        float dist = Mathf.Abs(tweenIn.from.x - tweenIn.to.x);
 
         //no actice outtween
         if (!TweenOutContainer.gameObject.activeSelf) 
@@ -813,19 +813,19 @@ class StoreScrollViewManager : MonoBehaviour
             // Both branches copy the tween-out duration, so in and out slides take the same time.
             // When the outgoing container is still at or past the right edge, the new items start
             // from where it currently is.
-            een.duration = presence.duration;
+            tweenIn.duration = tweenOut.duration;
         }
         else if (TweenOutContainer.transform.localPosition.x >= currentSize.x)
         {
-            een.transform.localPosition = TweenOutContainer.transform.localPosition;
-            een.from = een.transform.localPosition;
-            een.duration = presence.duration;
+            tweenIn.transform.localPosition = TweenOutContainer.transform.localPosition;
+            tweenIn.from = tweenIn.transform.localPosition;
+            tweenIn.duration = tweenOut.duration;
         }
         
         // Do it.    
-        Utils.ActuallyResetToBeginning(een, true);
-        EventDelegate.Add(een.onFinished, HandleTweenIn, true);
-        een.Play(true);
+        Utils.ActuallyResetToBeginning(tweenIn, true);
+        EventDelegate.Add(tweenIn.onFinished, HandleTweenIn, true);
+        tweenIn.Play(true);
 
         // Scalers are updated right after reparenting so item scale matches the new positions on
         // the first tweened frame.

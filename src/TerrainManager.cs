@@ -501,9 +501,9 @@ internal class TerrainManager : MonoBehaviour
     {
         var vertices = mesh.vertices;
         var uvs = mesh.uv;
-        var zeIndices = mesh.GetIndices(0);
+        var indices = mesh.GetIndices(0);
         
-        foreach (var index in zeIndices)
+        foreach (var index in indices)
         {
             var y = vertices[index].y;
             if (centerMin <= y && y <= centerMax)

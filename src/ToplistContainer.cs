@@ -531,7 +531,7 @@ class ToplistContainer : Util.Container
 
 			if(foundme)
 			{
-				int c7=0;
+				int rowCount=0;
 
 				var myModList = new System.Collections.Generic.List<Highscore2>();
 
@@ -555,9 +555,9 @@ class ToplistContainer : Util.Container
 					for(int f=i+1; f<Math.Min(i+6,w.Result.Length); f++)
 					{
 						myModList.Add(w.Result[f]);
-						c7++;
+						rowCount++;
 					}
-                    for (; c7 <= 10; c7++)
+                    for (; rowCount <= 10; rowCount++)
                     {
 						myModList.Add(w.Result[i]);
 						i--;
