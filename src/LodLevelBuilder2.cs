@@ -5,19 +5,19 @@ class LodLevelBuilder2 : IDisposable
 {
     private MeshFilter _prefab;
 
-    private Lod0Builder _lod1;
+    private Lod0Builder _lod0;
     
     public LodLevelBuilder2(Transform lowPolyPrefab)
     {
 		// A private copy of child 0, which Lod0Builder then reshapes.
 		_prefab = Utils.Instantiate(lowPolyPrefab.GetChild(0).GetComponent<MeshFilter>());
-        _lod1 = new Lod0Builder(_prefab, TerrainManager.Current.PalyaScale);
+        _lod0 = new Lod0Builder(_prefab, TerrainManager.Current.PalyaScale);
     }
     
     public MeshRenderer Place(TrackPosition first, TrackPosition last)
     {
         var filter = Utils.Instantiate(_prefab, first.Position, Quaternion.identity);
-        _lod1.Apply(filter.mesh, first, last);
+        _lod0.Apply(filter.mesh, first, last);
         
         return filter.gameObject.GetComponent<MeshRenderer>();
     }

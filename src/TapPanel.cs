@@ -30,9 +30,9 @@ public class TapPanel : TutorialInputPanel
 
     }
 
-    private bool IsInLane( float varju )
+    private bool IsOutOfLane( float lane )
     {
         float shipLane = Mathf.Clamp( Ship.Current.LanePrecise, 0, 2 );
-        return Mathf.Abs( varju - shipLane ) > 0.005f;
+        return Mathf.Abs( lane - shipLane ) > 0.005f;
     }
 }

@@ -248,19 +248,19 @@ internal static class Utils
 		var min = bounds.min;
 		var max = bounds.max;
 
-		var minmaxmin = new Vector3(min.x, min.y, max.z);
-		var minmaxmax = new Vector3(min.x, max.y, min.z);
+		var minminmax = new Vector3(min.x, min.y, max.z);
+		var minmaxmin = new Vector3(min.x, max.y, min.z);
 		var maxminmin = new Vector3(max.x, min.y, min.z);
 
-		var minmaxmaxmax = new Vector3(min.x, max.y, max.z);
-		var maxminmaxmax = new Vector3(max.x, min.y, max.z);
-		var maxmaxminmax = new Vector3(max.x, max.y, min.z);
+		var minmaxmax = new Vector3(min.x, max.y, max.z);
+		var maxminmax = new Vector3(max.x, min.y, max.z);
+		var maxmaxmin = new Vector3(max.x, max.y, min.z);
 
 		return new Vector3[] {
 			min, max, 		 						// 0 1
-			minmaxmin, minmaxmax, maxminmin,		// 2 3 4
-			minmaxmaxmax, 							// 5
-			maxminmaxmax, maxmaxminmax				// 6 7
+			minminmax, minmaxmin, maxminmin,		// 2 3 4
+			minmaxmax, 							// 5
+			maxminmax, maxmaxmin				// 6 7
 		};
 	}
 
