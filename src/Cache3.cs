@@ -957,7 +957,7 @@ using MeldeNor.Advertisement;
 
             if (withAd)
             {
-                request["with_ad"] = (int)1;
+                request["with_ad"] = 1;
             }
             
             Work<DatabaseReply> response = WebServiceRequest2.Get(request, true);

@@ -201,18 +201,18 @@ class Highscore2
   public Highscore2(Hashtable ht)
   {
     this.Track = new KnownTrack(ht);
-    this.Score = SafeConvert.ToInt32(ht[(object)"score"], 0);
-    this.Date = Utils.UnixTimeStampToDateTime(SafeConvert.ToInt32(ht[(object)"date"], 0));
-    this.Difficulty = SafeConvert.ToEnum<Difficulty>(ht[(object)"difficulty"]);
-    this.MaxScore = SafeConvert.ToInt32(ht[(object)"max_score"], 0);
-    this.Position = SafeConvert.ToInt32(ht[(object)"place"], 0);
-    this.UserName = SafeConvert.ToString(ht[(object)"uname"]);
-    this.HasReplay = SafeConvert.ToString(ht[(object)"has_replay"]);
+    this.Score = SafeConvert.ToInt32(ht["score"], 0);
+    this.Date = Utils.UnixTimeStampToDateTime(SafeConvert.ToInt32(ht["date"], 0));
+    this.Difficulty = SafeConvert.ToEnum<Difficulty>(ht["difficulty"]);
+    this.MaxScore = SafeConvert.ToInt32(ht["max_score"], 0);
+    this.Position = SafeConvert.ToInt32(ht["place"], 0);
+    this.UserName = SafeConvert.ToString(ht["uname"]);
+    this.HasReplay = SafeConvert.ToString(ht["has_replay"]);
     // The rating is derived from max_score and score at construction. Changing Score or MaxScore
     // later does not update it.
-    this.Rating = ProgressionData.GetMedalForScore(SafeConvert.ToInt32(ht[(object)"max_score"], 0), this.Score);
-    this.PlayerId = SafeConvert.ToString(ht[(object)"player_id"]);
-    this.GameId = SafeConvert.ToString(ht[(object)"game_id"]);
+    this.Rating = ProgressionData.GetMedalForScore(SafeConvert.ToInt32(ht["max_score"], 0), this.Score);
+    this.PlayerId = SafeConvert.ToString(ht["player_id"]);
+    this.GameId = SafeConvert.ToString(ht["game_id"]);
   }
   public Highscore2(Hashtable ht, int position) : this(ht)
   {
@@ -246,7 +246,7 @@ class Highscore2
   {
     // Only these five fields are required. Without any of them no score is built and null is
     // returned. Fields such as max_score fall back to defaults instead.
-    if (ht[(object)"place"] == null || ht[(object)"date"] == null || ht[(object)"game_id"] == null || ht[(object)"score"] == null || ht[(object)"has_replay"] == null)
+    if (ht["place"] == null || ht["date"] == null || ht["game_id"] == null || ht["score"] == null || ht["has_replay"] == null)
     {
       return null;
     }
@@ -320,21 +320,21 @@ class HighscoreTrack : KnownTrack
   // Methods
   public HighscoreTrack(Hashtable ht, IUserProfile profile) : base(ht)
   {
-    this.BestDifficulty = SafeConvert.ToEnum<Difficulty>(ht[(object)"difficulty"]);
+    this.BestDifficulty = SafeConvert.ToEnum<Difficulty>(ht["difficulty"]);
     this.Player = profile;
-    if (ht.ContainsKey((object)"date"))
+    if (ht.ContainsKey("date"))
     {
-      this.PlayedTime = Utils.UnixTimeStampToDateTime(SafeConvert.ToDouble(ht[(object)"date"]));
+      this.PlayedTime = Utils.UnixTimeStampToDateTime(SafeConvert.ToDouble(ht["date"]));
     }
-    this.ScoreHst = SafeConvert.ToInt32(ht[(object)"score"], 0);
-    this._maxScore = SafeConvert.ToInt32(ht[(object)"max_score"], 0);
-    this.Duration = SafeConvert.ToInt32(ht[(object)"duration"], 0);
-    this.GameID = SafeConvert.ToString(ht[(object)"game_id"]);
-    this.HasReplay = SafeConvert.ToInt32(ht[(object)"has_replay"], 0);
+    this.ScoreHst = SafeConvert.ToInt32(ht["score"], 0);
+    this._maxScore = SafeConvert.ToInt32(ht["max_score"], 0);
+    this.Duration = SafeConvert.ToInt32(ht["duration"], 0);
+    this.GameID = SafeConvert.ToString(ht["game_id"]);
+    this.HasReplay = SafeConvert.ToInt32(ht["has_replay"], 0);
     // The replay is read only when has_replay is exactly 1.
     if (this.HasReplay == 1)
     {
-      this.Replay = SafeConvert.ToString(ht[(object)"replay"]);
+      this.Replay = SafeConvert.ToString(ht["replay"]);
     }
     // This uses float division. A score of 4500 against 6000 passes 0.75. A max_score of 0 passes
     // Infinity or NaN rather than throwing.
@@ -380,12 +380,12 @@ class KnownTrack
     this.Title = title;
     this.DatabaseId = databaseId;
   }
-  public KnownTrack(Hashtable ht) : this(SafeConvert.ToString(ht[(object)"artist"]), SafeConvert.ToString(ht[(object)"title"]), SafeConvert.ToString(ht[(object)"track_id"]))
+  public KnownTrack(Hashtable ht) : this(SafeConvert.ToString(ht["artist"]), SafeConvert.ToString(ht["title"]), SafeConvert.ToString(ht["track_id"]))
   {
     // A value of -1 marks a difficulty with no first-game score in the data.
-    this.NormalNormScore = SafeConvert.ToInt32(ht[(object)"firstGameNormal"], -1);
-    this.HardNormScore = SafeConvert.ToInt32(ht[(object)"firstGameHard"], -1);
-    this.EasyNormScore = SafeConvert.ToInt32(ht[(object)"firstGameEasy"], -1);
+    this.NormalNormScore = SafeConvert.ToInt32(ht["firstGameNormal"], -1);
+    this.HardNormScore = SafeConvert.ToInt32(ht["firstGameHard"], -1);
+    this.EasyNormScore = SafeConvert.ToInt32(ht["firstGameEasy"], -1);
   }
   public override string ToString()
   {

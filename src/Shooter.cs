@@ -66,14 +66,13 @@ class Shooter : ShipAddon
 			weaponBarrels[i].localPosition = WeaponBarrelOffset;
 			weaponBarrels[i].localScale = Vector3.one;
 		}
-		Transform[] array = addonPlaces;
-		foreach (Transform transform in array)
+		foreach (Transform addonPlace in addonPlaces)
 		{
-			Transform transform2 = Utils.Instantiate(Representation).transform;
-			transform2.parent = transform;
-			transform2.localPosition = Vector3.zero;
-			transform2.localScale = Vector3.one;
-			transform2.localEulerAngles = Vector3.zero;
+			Transform representation = Utils.Instantiate(Representation).transform;
+			representation.parent = addonPlace;
+			representation.localPosition = Vector3.zero;
+			representation.localScale = Vector3.one;
+			representation.localEulerAngles = Vector3.zero;
 		}
 	}
 
@@ -103,8 +102,7 @@ class Shooter : ShipAddon
 		yield return Work.WaitAll(works);
 		target.SetVisible(false);
 		target.VirtualizeCube();
-		ShooterProjectile[] array = projectiles;
-		foreach (ShooterProjectile shooterProjectile in array)
+		foreach (ShooterProjectile shooterProjectile in projectiles)
 		{
 			shooterProjectile.Virtualize();
 		}

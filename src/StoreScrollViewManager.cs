@@ -276,19 +276,19 @@ class StoreScrollViewManager : MonoBehaviour
             {
                 StoreDisplayItem itemDisplay = go.GetComponentInChildren<StoreDisplayItem>();
                 if (itemDisplay != CenteredItem)
-                    ((Item)itemDisplay.DisplayedItemGameObject.GetComponent<Item>()).HandleOnCenterChange(false);
+                    itemDisplay.DisplayedItemGameObject.GetComponent<Item>().HandleOnCenterChange(false);
             }
         }
         if(CenteredItem != centeredItem)
         {
-            ((Item)CenteredItem.DisplayedItemGameObject.GetComponent<Item>()).HandleOnCenterChange(false);
+            CenteredItem.DisplayedItemGameObject.GetComponent<Item>().HandleOnCenterChange(false);
             CenteredItem = centeredItem;
         }
         
         // Labels fade in again only when the centered item changes. Refreshes after a purchase or
         // equip on the same item leave them as they are.
         ShouldTweenTopLabels = newItemSet || centeredChanged;
-        ((Item)CenteredItem.DisplayedItemGameObject.GetComponent<Item>()).HandleOnCenterChange(true);
+        CenteredItem.DisplayedItemGameObject.GetComponent<Item>().HandleOnCenterChange(true);
         
         PrepareInfoAndButtons();
     }
@@ -302,7 +302,7 @@ class StoreScrollViewManager : MonoBehaviour
         RightLabel.text = string.Empty;
         UpgradeArrow.Play(false);
         bool isLocked = false;
-        ((UILabel) BuyButton.Label).text = CenteredItem.DisplayedItem.ForSale? CenteredItem.DisplayedItem.SalePrice.ToString() : CenteredItem.DisplayedItem.Price.ToString();
+        BuyButton.Label.text = CenteredItem.DisplayedItem.ForSale? CenteredItem.DisplayedItem.SalePrice.ToString() : CenteredItem.DisplayedItem.Price.ToString();
         BuyButton.SetCurrencyIndicatorOnButton(CenteredItem.DisplayedItem.Currency);
 
         ShowCurrencyCounter(CenteredItem.DisplayedItem);
