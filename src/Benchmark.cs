@@ -32,7 +32,7 @@ public class Benchmark : MonoBehaviour {
         
         // Scene 1 loads in the background, but activation waits until the indicator finishes or
         // the player taps.
-        _sceneProgress = Application.LoadLevelAsync(1);
+        _sceneProgress = Application.LoadLevelAsync((int)Scene.Menu);
         _sceneProgress.allowSceneActivation = false;
 
 

@@ -59,7 +59,7 @@ public class Benchmark_android : MonoBehaviour
     {
         // Set before LoadLevelAsync so that the load runs at low priority.
         Application.backgroundLoadingPriority = UnityEngine.ThreadPriority.Low;
-        _sceneProgress = Application.LoadLevelAsync(1);
+        _sceneProgress = Application.LoadLevelAsync((int)Scene.Menu);
         _sceneProgress.allowSceneActivation = false;
 
         StartCoroutine(UpdateIndicator());

@@ -711,15 +711,15 @@ using MeldeNor.Advertisement;
             SortedList<int, float> sortedDic = new SortedList<int, float>();
             float divider = 0;
 
-            if (difficulty == 0)
+            if (difficulty == (int)Difficulty.Easy)
             {
                 divider = track.EasyNormScore;
             }
-            else if(difficulty == 1)
+            else if(difficulty == (int)Difficulty.Normal)
             {
                 divider = track.NormalNormScore;
             }
-            else if(difficulty == 2)
+            else if(difficulty == (int)Difficulty.Hard)
             {
                 divider = track.HardNormScore;
             }

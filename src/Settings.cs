@@ -1068,8 +1068,8 @@ class Settings : MonoBehaviour
 		// A missing key reads as -1. Going through the setter switches the active platform and
 		// initialises networking.
 		SocialPlatform = (SocialPlatformType)P31Prefs.getInt ("_socialPlatform", -1);
-		// Local is remapped to enum value 4, which re-runs the setter.
-		SocialPlatform = (SocialPlatformType)((SocialPlatform == SocialPlatformType.Local) ? 4 : (int)SocialPlatform);
+		// Local is remapped to Zalvora, which re-runs the setter.
+		SocialPlatform = (SocialPlatformType)((SocialPlatform == SocialPlatformType.Local) ? (int)SocialPlatformType.Zalvora : (int)SocialPlatform);
 		
 		_isEditor = Application.isEditor;
 		
