@@ -119,22 +119,23 @@ class Popup : MonoBehaviour
         // Input is blocked before the close tween so buttons cannot be pressed again while the
         // window fades out.
         BlockInput();
+        EventDelegate.Callback finishClose = delegate()
+        {
+            // Unity destroys the object at the end of the frame, so the handlers below still
+            // run. The event is cleared after it fires so it fires only once.
+            Destroy(this.gameObject);
+            EventHandler<PopupClosedEventArgs> handler = this.OnPopupClosed;
+            if (handler != null)
+            {
+                handler(this, new PopupClosedEventArgs(senderKey));
+                OnPopupClosed = null;
+            }
+        };
         if (Tweens != null && Tweens.Length > 0)
         {
             // Adding a delegate to destroy the object.
             // This was done to prevent the gameobject from being destroyed before animation is fully played
-            EventDelegate.Add(Tweens[0].onFinished, delegate()
-            {
-                // Unity destroys the object at the end of the frame, so the handlers below still
-                // run. The event is cleared after it fires so it fires only once.
-                Destroy(this.gameObject);
-                EventHandler<PopupClosedEventArgs> handler = this.OnPopupClosed;
-                if (handler != null)
-                {
-                    handler(this, new PopupClosedEventArgs(senderKey));
-                    OnPopupClosed = null;
-                }
-            }, true);
+            EventDelegate.Add(Tweens[0].onFinished, finishClose, true);
 
             for (int i = 0; i < Tweens.Length; i++)
             {
@@ -145,13 +146,7 @@ class Popup : MonoBehaviour
         else
         {
             // With no tweens there is nothing to wait for, so the popup is destroyed at once.
-            Destroy(this.gameObject);
-            EventHandler<PopupClosedEventArgs> handler = this.OnPopupClosed;
-            if (handler != null)
-            {
-                handler(this, new PopupClosedEventArgs(senderKey));
-                OnPopupClosed = null;
-            }
+            finishClose();
         }
 
         // Setting closed ends Loop, which completes the Job. The Job result is the key of the
