@@ -100,13 +100,11 @@ class RunwayData : MonoBehaviour
             // starts at the last point and runs forward.
             TrackPosition po = pdata[0];
             StartPosition = po.Position + po.Rotation * Quaternion.Euler(0, 180, 0) * (Vector3.forward * Distance);
-            EndingSpeed = po.Speed;
             EndPosition = po.Position;
             Rotation = po.Rotation;
         }
         else
         {
-            StartingSpeed = pdata.Last().Speed;
             StartPosition = pdata.Last().Position;
             EndPosition = StartPosition + pdata.Last().Rotation * (Vector3.forward * Distance);
             Rotation = pdata.Last().Rotation;
