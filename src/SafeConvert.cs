@@ -57,19 +57,27 @@ static class SafeConvert
             }
         }
 
+        // Fractional values round to nearest even, so 2.5 gives 2 and 3.5 gives 4; out-of-range
+        // values give 0.
+        return FromConvertible(obj, con => con.ToInt32(null));
+    }
+
+    /// <summary>
+    /// The value's own IConvertible conversion; a failed or out-of-range one gives 0.
+    /// </summary>
+    static T FromConvertible<T>(object obj, Func<IConvertible, T> convert)
+    {
         try
         {
             var con = obj as IConvertible;
             if (con != null)
             {
-                // Fractional values round to nearest even, so 2.5 gives 2 and 3.5 gives 4;
-                // out-of-range values are caught.
-                return con.ToInt32(null);
+                return convert(con);
             }
         }
         catch (InvalidCastException) { }
         catch (OverflowException) { }
-        return 0;
+        return default(T);
     }
 
     public static byte[] FromBase64String(string s)
@@ -110,17 +118,7 @@ static class SafeConvert
                 return 0;
             }
         }
-        try
-        {
-            var con = obj as IConvertible;
-            if (con != null)
-            {
-                return con.ToInt64(null);
-            }
-        }
-        catch (InvalidCastException) { }
-        catch (OverflowException) { }
-        return 0;
+        return FromConvertible(obj, con => con.ToInt64(null));
     }
 
 
@@ -150,17 +148,7 @@ static class SafeConvert
             }
         }
 
-        try
-        {
-            var con = obj as IConvertible;
-            if (con != null)
-            {
-                return con.ToDouble(null);
-            }
-        }
-        catch (InvalidCastException) { }
-        catch (OverflowException) { }
-        return 0;
+        return FromConvertible(obj, con => con.ToDouble(null));
     }
 
     public static float ToFloat(object obj)
@@ -195,17 +183,7 @@ static class SafeConvert
             }
         }
 
-        try
-        {
-            var con = obj as IConvertible;
-            if (con != null)
-            {
-                return con.ToSingle(null);
-            }
-        }
-        catch (InvalidCastException) { }
-        catch (OverflowException) { }
-        return 0;
+        return FromConvertible(obj, con => con.ToSingle(null));
     }
 
     public static uint ToUInt32(object obj)
