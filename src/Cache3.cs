@@ -1304,10 +1304,11 @@ using MeldeNor.Advertisement;
 
             bool found = _dict.TryGetFirst(key, out cache);
 
-            // Only a completed work is reused. A missing, running, halted or faulted entry gets a
-            // fresh work from the factory, stored under the same key, so two calls made while the
-            // first is still running start two works.
-            if (found && cache.Work.Status == WorkStatus.RanToCompletion)
+            // A completed or still running work is reused, so a second call made while the first
+            // is running shares it. A missing, halted, canceled or faulted entry, or a hollow
+            // placeholder of GetAll, gets a fresh work from the factory, stored under the same key.
+            if (found && (cache.Work.Status == WorkStatus.RanToCompletion || cache.Work.Status == WorkStatus.Running
+                || (cache.Work.Status == WorkStatus.WaitingToRun && cache.Work.Interpreter != null)))
             {
                 isNew = false;
                 return (Work<T>)cache.Work;

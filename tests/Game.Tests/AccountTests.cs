@@ -69,6 +69,10 @@ public class AccountTests : HostTest
 		Tap(Login + "Choose/Facebook");
 		Tap(Login + "Facebook Name/No");
 		Type(Login + "Facebook Nickname/Nickname", "Nicky");
+		// Asked again while the login runs, the cache hands out the same work, not a second login.
+		var login = Cache3.GetLocalUser();
+		Assert.False(login.IsCompleted);
+		Assert.Same(login, Cache3.GetLocalUser());
 		Assert.True(RunUntil(() => Online() && Opened("MainMenu Screen")), "no login");
 		Assert.Equal("Nicky", Server.GetPlayer(MusiLocalUser.LocalUser.id).Name);
 		string id = MusiLocalUser.LocalUser.id;
