@@ -191,7 +191,7 @@ internal class PalyaData : MyReadOnlyCollection<TrackPosition>
         var next = ~index;
         var start = Distances[iIndex];
         var end = Distances[next];
-        // A distance behind the search start returns the start index unchanged.
+        // A distance behind the sample before the search start returns the start index unchanged.
         if (distance < start)
         {
             return startIndex;

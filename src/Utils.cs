@@ -141,7 +141,7 @@ internal static class Utils
 	{
 		foreach(Component c in tr)
 		{
-			T t = c as T;
+			T t = c.GetComponent<T>();
 			if(t != null)
 			{
 				return t;
@@ -226,9 +226,9 @@ internal static class Utils
 			return renderer.bounds;
 		}
 
-		Bounds bounds = new Bounds();
-
 		Renderer[] renderers = trans.GetComponentsInChildren<Renderer>(true);
+
+		Bounds bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
 
 		foreach(Renderer r in renderers)
 		{
@@ -602,7 +602,7 @@ internal static class Utils
 
 	public static int LinearSearch(float[] array, float value, int i = 0)
 	{
-		while(i + 1 < array.Length && array[++i] < value) ;
+		while(i + 1 < array.Length && array[i] < value) ++i;
 		i = Math.Min(array.Length-1, i);
 		return array[i] == value ? i : ~i;
 	}
@@ -666,7 +666,7 @@ internal static class Utils
 
 	public static Rect BoundsToRect(this Bounds b)
 	{
-		return new Rect(b.min.x, b.min.y, b.max.x, b.max.y);
+		return new Rect(b.min.x, b.min.y, b.size.x, b.size.y);
 	}
 
 	public static Bounds RectToBounds(this Rect r)
@@ -1011,7 +1011,7 @@ internal static class Utils
 	{
 		T[] clone = new T[original.Length];
 
-		System.Buffer.BlockCopy(original, 0, clone, 0, System.Buffer.ByteLength(original));
+		System.Array.Copy(original, clone, original.Length);
 
 		return clone;
 	}
