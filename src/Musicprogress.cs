@@ -80,9 +80,9 @@ public class MusicProgress : MonoBehaviour {
 		//Creating the projection
 		Projection2.Current.GetProjectionFromTrackData ();
 		Projection2.Current.DrawProjection (Vector3.zero, false);
-		// The projection is scaled to 0.7, placed under Shadow, then centred on x.
-		Projection2.Current.CurrentProjection.transform.localScale = new Vector3 (0.7f, 0.7f, 0.7f);
+		// The projection is placed under Shadow, scaled to 0.7 there, then centred on x.
 		Projection2.Current.CurrentProjection.transform.SetParent(Shadow.transform);
+		Projection2.Current.CurrentProjection.transform.localScale = new Vector3 (0.7f, 0.7f, 0.7f);
 
 		Utils.SetLocalPosition (Projection2.Current.CurrentProjection.transform, 0f, float.NaN, float.NaN);
 

@@ -68,14 +68,19 @@ public class PickerTests : HostTest
 	[Fact]
 	public void PickedSongGivesATrackWithCubesAndEachDifficultyItsOwn()
 	{
+		// NGUI's root scale: the preview drawn under it still gets its own 0.7.
+		Engine.FindByPath("UI Root").transform.localScale = Vector3.one * (2f / 720);
 		var track = Pick("Middle Road");
 		Assert.True(track.Count >= 6500, "one position per 10 ms");
+		Assert.Equal(5f, track.Distance2IndexSnap(track.Distances[5], 5));
 		Assert.NotEmpty(track.Cubes);
 		Assert.NotNull(track.StartRunway);
 		Assert.True(track.StartRunway.Length > 0 && track.EndRunway.Length > 0, "a runway has no length");
 		Assert.True(RunUntil(() => (bool)SceneKit.Get(StartGameButton.Current, "_isSongReady")), "the start button was not enabled");
 		Assert.Equal("100%", Engine.FindByPath(Progress + "Progress/Indicator/Percent").GetComponent<UILabel>().text);
 		Assert.Equal(Difficulty.Easy, DifficultyLevel.CurrentDifficulty);
+		Assert.True(RunUntil(() => Projection2.Current != null && Projection2.Current.CurrentProjection != null), "no preview");
+		Assert.Equal(new Vector3(0.7f, 0.7f, 0.7f), Projection2.Current.CurrentProjection.transform.localScale);
 		var easy = Cubes(track);
 
 		Tap(Progress + "Difficulty/Difficulties");
