@@ -15,6 +15,8 @@ internal class WorkFactory : MonoBehaviour
 {
 	Dictionary<string, Work> _named = new Dictionary<string, Work>();
 	List<Work> _workers = new List<Work>();
+	// Works that join from a worker thread wait here until the next Update moves them in.
+	List<Work> _joined = new List<Work>();
 	Stack<Work> _activeStack = new Stack<Work>(10);
 
 	public Work Current
@@ -55,6 +57,10 @@ internal class WorkFactory : MonoBehaviour
 		// finished work at the end of the list does not cause the other
 		// work to move up one position in the list.
 		// Natural ordering is maintained by executing in reverse order.
+		lock (_joined) {
+			_workers.AddRange(_joined);
+			_joined.Clear();
+		}
 		for (var i = this._workers.Count - 1; 0 <= i; i--) {
 			Run(_workers[i], i);
 		}
@@ -63,6 +69,12 @@ internal class WorkFactory : MonoBehaviour
 	// work is being Run() by enumeration
 	public void Schedule(Work work)
 	{
+		if (!Utils.IsMainThread) {
+			lock (_joined) {
+				_joined.Add(work);
+			}
+			return;
+		}
 		// The first step runs now, using the work's index at the end of the list.
 		_workers.Add(work);
 		// run the first execution on current frame
