@@ -25,12 +25,15 @@ public class IngamePositionIndicator : MonoBehaviour {
 
 	private Work _getServerData;
 
+	private System.Action _networkCallback;
+
 	private int _lastI; //Which index in the feedback list was shown at the last update
 
 	#endregion
 
 	public void OnDestroy() {
 		Current = null;
+		NetworkController.RemoveMethod (_networkCallback);
 
 		if (_getServerData != null) {
 			_getServerData.Cancel ();
@@ -46,7 +49,7 @@ public class IngamePositionIndicator : MonoBehaviour {
 		Current = this;
 
 		if (Settings.Tutorial.TutorialQuest) {
-			NetworkController.SubsribeMethod(NetworkStatus.Online, Callback, true);
+			_networkCallback = NetworkController.SubsribeMethod(NetworkStatus.Online, Callback, true);
 		}
 	}
 

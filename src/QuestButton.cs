@@ -28,6 +28,7 @@ public class QuestButton : Button
     void OnDestroy()
     {
         Click -= ButtonClicked;
+        NetworkController.RemoveMethod(HandleNetworkStatusChange);
     }
 
     void HandleNetworkStatusChange()
