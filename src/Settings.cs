@@ -1120,7 +1120,7 @@ class Settings : MonoBehaviour
 			
 			if (IngameInfo.Current != null )
 			{
-				P31Prefs.setString ("Bin10" + StoredGameCenterID, IngameInfo.Current.ToString ());
+				P31Prefs.setString ("Bin17" + StoredGameCenterID, IngameInfo.Current.ToString ());
 			}
 			if(NetworkController.Current.Status < NetworkConnectionStatus.LocalUserLoginStarted)
 			{
