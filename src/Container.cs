@@ -148,13 +148,20 @@ class Container : MonoBehaviour {
     public System.Collections.IList CurrentList {
         get { return _currentList; }
         set {
+            var old = _currentList as INotifyCollectionChanged;
+            if (old != null)
+                old.CollectionChanged -= HandleCollectionChanged;
             var notifier = value as INotifyCollectionChanged;
             if (notifier != null) 
-                notifier.CollectionChanged += ((sender, e) => { Fill(); });
+                notifier.CollectionChanged += HandleCollectionChanged;
             _currentList = value;
             Fill();
  
         }
+    }
+
+    void HandleCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
+        Fill();
     }
 
     public UnityEngine.Vector3 GetGridDistance() {
