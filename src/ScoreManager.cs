@@ -114,9 +114,8 @@ class ScoreManager : MonoBehaviour
 
     public void AddPoints(int number)
     {
-        // Handlers run before the points are added, so RealScore still holds the old total.
-        this.OnScoreChanged();
         _realScore += number;
+        this.OnScoreChanged();
         PointsPoolManager.Current.OnPointCollected(number);
     }
 }
