@@ -78,7 +78,7 @@ internal class WorkFactory : MonoBehaviour
 		// The first step runs now, using the work's index at the end of the list.
 		_workers.Add(work);
 		// run the first execution on current frame
-		if (Utils.IsMainThread && work.ExecuteFirst) {
+		if (work.ExecuteFirst) {
 			Run(work, _workers.Count - 1);
 		}
 	}
